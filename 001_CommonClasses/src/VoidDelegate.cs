@@ -1,0 +1,7 @@
+namespace CommonClasses
+{
+    /// <summary>
+    /// a void function delegate
+    /// </summary>
+    public delegate void VoidDelegate();
+}

@@ -32,7 +32,7 @@ namespace RalmeTro
     /// Panel service over a Coscom V1/V2 link: four single-character displays with dot/colon and
     /// blink flags, key presses sent as U00, and a blink state that flips every 500 ms.
     /// </summary>
-    public class UserInterface_Service_Simulation_MCU3_V1 : XDOP.schemas_coscom_org.service.ISTerminalLCD4x4Panel, CodeGenerator.IServiceObject
+    public class UserInterface_Service_Simulation_MCU3_V1 : XDOP.schemas_galdevia_org.service.ISTerminalLCD4x4Panel, CodeGenerator.IServiceObject
     {
         private log4net.ILog logger;
 
@@ -185,11 +185,11 @@ namespace RalmeTro
             }
         }
 
-        public event XDOP.schemas_coscom_org.service.OnChangeTerminalLCD4x4PanelLLDisplay LLDisplayChanged;
-        public event XDOP.schemas_coscom_org.service.OnChangeTerminalLCD4x4PanelLRDisplay LRDisplayChanged;
-        public event XDOP.schemas_coscom_org.service.OnChangeTerminalLCD4x4PanelULDisplay ULDisplayChanged;
-        public event XDOP.schemas_coscom_org.service.OnChangeTerminalLCD4x4PanelURDisplay URDisplayChanged;
-        public event XDOP.schemas_coscom_org.service.OnChangeTerminalLCD4x4PanelBlinkState BlinkStateChanged;
+        public event XDOP.schemas_galdevia_org.service.OnChangeTerminalLCD4x4PanelLLDisplay LLDisplayChanged;
+        public event XDOP.schemas_galdevia_org.service.OnChangeTerminalLCD4x4PanelLRDisplay LRDisplayChanged;
+        public event XDOP.schemas_galdevia_org.service.OnChangeTerminalLCD4x4PanelULDisplay ULDisplayChanged;
+        public event XDOP.schemas_galdevia_org.service.OnChangeTerminalLCD4x4PanelURDisplay URDisplayChanged;
+        public event XDOP.schemas_galdevia_org.service.OnChangeTerminalLCD4x4PanelBlinkState BlinkStateChanged;
 
         public void RenewSubscription()
         {

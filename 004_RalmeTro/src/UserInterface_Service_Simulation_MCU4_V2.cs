@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 
-using XDOP.schemas_coscom_org.service;
+using XDOP.schemas_galdevia_org.service;
 using log4net;
 namespace RalmeTro
 {

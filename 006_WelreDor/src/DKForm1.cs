@@ -682,14 +682,14 @@ namespace WelreDor
       if (connectionToConnect.MyProtocolVersion == Connection.ConnectionClass.ProtocolVersion.coscom_v3
           || connectionToConnect.MyProtocolVersion == Connection.ConnectionClass.ProtocolVersion.autodetect)
       {
-        if (di[XDOP.schemas_coscom_org.device.MCU5Ladder.ClassDeviceType])
+        if (di[XDOP.schemas_galdevia_org.device.MCU5Ladder.ClassDeviceType])
         {
           try
           {
             CurrentStatus = "$$SearchInfo$$ MCU5 " + connectionToConnect.MyProtocolVersion.ToString().Replace('_', ' ') + " " + connectionToConnect.Port;
             this.UpdateObservers(STATUSSEARCH);
             m_Subject.UpdateObservers(STATUSSEARCH, null);
-            device = new XDOP.schemas_coscom_org.device.MCU5Ladder();
+            device = new XDOP.schemas_galdevia_org.device.MCU5Ladder();
             device.AcceptNewerVersions = true;
             device.LazyLoading = true;
             List<ITransportObject> transList = TransportObjectCOM.getIXDOPComs(com);
@@ -725,7 +725,7 @@ namespace WelreDor
           CurrentStatus = "$$SearchInfo$$ MCU5 " + connectionToConnect.MyProtocolVersion.ToString().Replace('_', ' ') + " " + connectionToConnect.Port;
           this.UpdateObservers(STATUSSEARCH);
           m_Subject.UpdateObservers(STATUSSEARCH, null);
-          device = new XDOP.schemas_coscom_org.device.MCU5Treadmill();
+          device = new XDOP.schemas_galdevia_org.device.MCU5Treadmill();
           device.AcceptNewerVersions = true;
           device.LazyLoading = true;
           List<ITransportObject> transList = TransportObjectCOM.getIXDOPComs(com);
@@ -790,14 +790,14 @@ namespace WelreDor
         if (connectionToConnect.MyProtocolVersion == Connection.ConnectionClass.ProtocolVersion.coscom_v3
             || connectionToConnect.MyProtocolVersion == Connection.ConnectionClass.ProtocolVersion.autodetect)
         {
-          if (di[XDOP.schemas_coscom_org.device.MCU5Treadmill.ClassDeviceType])
+          if (di[XDOP.schemas_galdevia_org.device.MCU5Treadmill.ClassDeviceType])
           {
             try
             {
               CurrentStatus = "$$SearchInfo$$ MCU5 " + connectionToConnect.MyProtocolVersion.ToString().Replace('_', ' ') + " " + connectionToConnect.Port;
               this.UpdateObservers(STATUSSEARCH);
               m_Subject.UpdateObservers(STATUSSEARCH, null);
-              device = new XDOP.schemas_coscom_org.device.MCU5Treadmill();
+              device = new XDOP.schemas_galdevia_org.device.MCU5Treadmill();
               device.LazyLoading = true;
               device.AcceptNewerVersions = true;
               List<ITransportObject> transList = TransportObjectCOM.getIXDOPComs(com);
@@ -821,14 +821,14 @@ namespace WelreDor
           if ((connectionToConnect.MyProtocolVersion == Connection.ConnectionClass.ProtocolVersion.coscom_v3
             || connectionToConnect.MyProtocolVersion == Connection.ConnectionClass.ProtocolVersion.autodetect))
           {
-            if (di[XDOP.schemas_coscom_org.device.MCU5Ladder.ClassDeviceType])
+            if (di[XDOP.schemas_galdevia_org.device.MCU5Ladder.ClassDeviceType])
             {
               try
               {
                 CurrentStatus = "$$SearchInfo$$ MCU5 " + connectionToConnect.MyProtocolVersion.ToString().Replace('_', ' ') + " " + connectionToConnect.Port;
                 this.UpdateObservers(STATUSSEARCH);
                 m_Subject.UpdateObservers(STATUSSEARCH, null);
-                device = new XDOP.schemas_coscom_org.device.MCU5Ladder();
+                device = new XDOP.schemas_galdevia_org.device.MCU5Ladder();
                 device.AcceptNewerVersions = true;
                 device.LazyLoading = true;
                 List<ITransportObject> transList = TransportObjectCOM.getIXDOPComs(com);
@@ -870,7 +870,7 @@ namespace WelreDor
         if (connectionToConnect.MyProtocolVersion == Connection.ConnectionClass.ProtocolVersion.coscom_v3
           || connectionToConnect.MyProtocolVersion == Connection.ConnectionClass.ProtocolVersion.autodetect)
         {
-          if (di[XDOP.schemas_coscom_org.device.MCU4Treadmill.ClassDeviceType])
+          if (di[XDOP.schemas_galdevia_org.device.MCU4Treadmill.ClassDeviceType])
           {
             try
             {
@@ -878,18 +878,18 @@ namespace WelreDor
               CurrentStatus = "$$SearchInfo$$ MCU4 " + connectionToConnect.MyProtocolVersion.ToString().Replace('_', ' ') + " " + connectionToConnect.Port;
               this.UpdateObservers(STATUSSEARCH);
               m_Subject.UpdateObservers(STATUSSEARCH, null);
-              device = new XDOP.schemas_coscom_org.device.MCU4Treadmill();
+              device = new XDOP.schemas_galdevia_org.device.MCU4Treadmill();
               device.AcceptNewerVersions = true;
               device.LazyLoading = true;
               List<ITransportObject> transList = TransportObjectCOM.getIXDOPComs(com);
               device.Connect(transList[0], protocolparams);
 
-              XDOP.schemas_coscom_org.service.ISTreadmillGeneralConfig serviceGeneralConfigText=null;
+              XDOP.schemas_galdevia_org.service.ISTreadmillGeneralConfig serviceGeneralConfigText=null;
               foreach (CodeGenerator.IServiceObject o in device.Services)
               {
-                if (o.ServiceType.Equals(XDOP.schemas_coscom_org.service.TreadmillGeneralConfig.CodeGeneratorServiceType))
+                if (o.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillGeneralConfig.CodeGeneratorServiceType))
                 {
-                  serviceGeneralConfigText = (XDOP.schemas_coscom_org.service.ISTreadmillGeneralConfig)o;
+                  serviceGeneralConfigText = (XDOP.schemas_galdevia_org.service.ISTreadmillGeneralConfig)o;
                 }
               }
               string firmwareVersion = "";
@@ -1081,14 +1081,14 @@ namespace WelreDor
       }
       if (Workingdevice != null)
       {
-        if (!(Workingdevice is XDOP.schemas_coscom_org.device.IDMCU5Treadmill && Workingdevice.GetTransportObject().Parameter.Contains("115200")))
+        if (!(Workingdevice is XDOP.schemas_galdevia_org.device.IDMCU5Treadmill && Workingdevice.GetTransportObject().Parameter.Contains("115200")))
         {
           this.ServicesToLoad.Clear();
           foreach (CodeGenerator.IServiceObject s in Workingdevice.Services)
           {
-            if (!s.ServiceType.Equals(XDOP.schemas_coscom_org.service.SunTechTangoStressBPBridge.CodeGeneratorServiceType)
-              && !s.ServiceType.Equals(XDOP.schemas_coscom_org.service.TreadmillProfileEditor.CodeGeneratorServiceType)
-              && !s.ServiceType.Equals(XDOP.schemas_coscom_org.service.DataLogger.CodeGeneratorServiceType)
+            if (!s.ServiceType.Equals(XDOP.schemas_galdevia_org.service.SunTechTangoStressBPBridge.CodeGeneratorServiceType)
+              && !s.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillProfileEditor.CodeGeneratorServiceType)
+              && !s.ServiceType.Equals(XDOP.schemas_galdevia_org.service.DataLogger.CodeGeneratorServiceType)
               && !s.ServiceLoaded)
             {
               ServicesToLoad.Add(s.ServiceId);
@@ -1106,9 +1106,9 @@ namespace WelreDor
             UpdateObservers(SHOWLOADSERVICEDIALOG);
             foreach (CodeGenerator.IServiceObject s in Workingdevice.Services)
             {
-              if (!s.ServiceType.Equals(XDOP.schemas_coscom_org.service.SunTechTangoStressBPBridge.CodeGeneratorServiceType)
-              && !s.ServiceType.Equals(XDOP.schemas_coscom_org.service.TreadmillProfileEditor.CodeGeneratorServiceType)
-              && !s.ServiceType.Equals(XDOP.schemas_coscom_org.service.DataLogger.CodeGeneratorServiceType))
+              if (!s.ServiceType.Equals(XDOP.schemas_galdevia_org.service.SunTechTangoStressBPBridge.CodeGeneratorServiceType)
+              && !s.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillProfileEditor.CodeGeneratorServiceType)
+              && !s.ServiceType.Equals(XDOP.schemas_galdevia_org.service.DataLogger.CodeGeneratorServiceType))
               {
                 if (!s.ServiceLoaded)
                 {
@@ -1542,29 +1542,29 @@ namespace WelreDor
       System.Collections.Generic.ICollection<CodeGenerator.IServiceObject> list = this.Workingdevice.Services;
       foreach (CodeGenerator.IServiceObject o in list)
       {
-        if (o.ServiceType.Equals(XDOP.schemas_coscom_org.service.TerminalLCD4x4Panel.CodeGeneratorServiceType))
+        if (o.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TerminalLCD4x4Panel.CodeGeneratorServiceType))
         {
-          serviceUserInterface_MCU3 = (XDOP.schemas_coscom_org.service.ISTerminalLCD4x4Panel)o;
+          serviceUserInterface_MCU3 = (XDOP.schemas_galdevia_org.service.ISTerminalLCD4x4Panel)o;
         }
-        if (o.ServiceType.Equals(XDOP.schemas_coscom_org.service.TerminalLCD6x4Panel.CodeGeneratorServiceType))
+        if (o.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TerminalLCD6x4Panel.CodeGeneratorServiceType))
         {
-          serviceUserInterface = (XDOP.schemas_coscom_org.service.ISTerminalLCD6x4Panel)o;
+          serviceUserInterface = (XDOP.schemas_galdevia_org.service.ISTerminalLCD6x4Panel)o;
         }
-        if (o.ServiceType.Equals(XDOP.schemas_coscom_org.service.TreadmillDirectControl.CodeGeneratorServiceType))
+        if (o.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillDirectControl.CodeGeneratorServiceType))
         {
-          serviceDirectControl = (XDOP.schemas_coscom_org.service.ISTreadmillDirectControl)o;
+          serviceDirectControl = (XDOP.schemas_galdevia_org.service.ISTreadmillDirectControl)o;
         }
-        if (o.ServiceType.Equals(XDOP.schemas_coscom_org.service.TreadmillGeneralConfig.CodeGeneratorServiceType))
+        if (o.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillGeneralConfig.CodeGeneratorServiceType))
         {
-          serviceGeneralConfig = (XDOP.schemas_coscom_org.service.ISTreadmillGeneralConfig)o;
+          serviceGeneralConfig = (XDOP.schemas_galdevia_org.service.ISTreadmillGeneralConfig)o;
         }
-        if (o.ServiceType.Equals(XDOP.schemas_coscom_org.service.TreadmillOptions.CodeGeneratorServiceType))
+        if (o.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillOptions.CodeGeneratorServiceType))
         {
-          serviceOptions = (XDOP.schemas_coscom_org.service.ISTreadmillOptions)o;
+          serviceOptions = (XDOP.schemas_galdevia_org.service.ISTreadmillOptions)o;
         }
-        if (o.ServiceType.Equals(XDOP.schemas_coscom_org.service.TreadmillUserControl.CodeGeneratorServiceType))
+        if (o.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillUserControl.CodeGeneratorServiceType))
         {
-          serviceUserControl = (XDOP.schemas_coscom_org.service.ISTreadmillUserControl)o;
+          serviceUserControl = (XDOP.schemas_galdevia_org.service.ISTreadmillUserControl)o;
         }
 
       }
@@ -1845,7 +1845,7 @@ namespace WelreDor
         dlgOptions = null;
         if (MyConnection != null && Workingdevice != null)
         {
-          if (Workingdevice is XDOP.schemas_coscom_org.device.MCU4Treadmill || Workingdevice is XDOP.schemas_coscom_org.device.MCU5Treadmill)
+          if (Workingdevice is XDOP.schemas_galdevia_org.device.MCU4Treadmill || Workingdevice is XDOP.schemas_galdevia_org.device.MCU5Treadmill)
           {
             char a = ' ';
             char b= ' ';
@@ -2004,10 +2004,10 @@ namespace WelreDor
           DeviceDescription dd = Workingdevice.XDOPDevice.DeviceDescription;
           foreach (DeviceDescription.Service ser in dd.ServiceList)
           {
-            if (!ser.ServiceType.Equals(XDOP.schemas_coscom_org.service.SunTechTangoStressBPBridge.CodeGeneratorServiceType)
-              && !ser.ServiceType.Equals(XDOP.schemas_coscom_org.service.TreadmillOptions.CodeGeneratorServiceType)
-              && !ser.ServiceType.Equals(XDOP.schemas_coscom_org.service.TreadmillProfileEditor.CodeGeneratorServiceType)
-              && !ser.ServiceType.Equals(XDOP.schemas_coscom_org.service.SunTechTangoStressBPBridge.CodeGeneratorServiceType))
+            if (!ser.ServiceType.Equals(XDOP.schemas_galdevia_org.service.SunTechTangoStressBPBridge.CodeGeneratorServiceType)
+              && !ser.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillOptions.CodeGeneratorServiceType)
+              && !ser.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillProfileEditor.CodeGeneratorServiceType)
+              && !ser.ServiceType.Equals(XDOP.schemas_galdevia_org.service.SunTechTangoStressBPBridge.CodeGeneratorServiceType))
               try
               {
                 XDOP.XDOPCore.GetInstance().Subscribe(transid, int.Parse(dd.DeviceIndex), ser.ServiceIndex);
@@ -2135,7 +2135,7 @@ namespace WelreDor
                                      MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
         return;
       }
-      if (!(this.Workingdevice is XDOP.schemas_coscom_org.device.MCU5Treadmill || this.Workingdevice is XDOP.schemas_coscom_org.device.MCU5Ladder)
+      if (!(this.Workingdevice is XDOP.schemas_galdevia_org.device.MCU5Treadmill || this.Workingdevice is XDOP.schemas_galdevia_org.device.MCU5Ladder)
         || failSafeComponent == null)
       {
         MyMessageBox.Show(m_ResourceManager.GetString("MCU5Needed"), m_ResourceManager.GetString("Error"), MessageBoxButtons.OK,
@@ -2193,12 +2193,12 @@ namespace WelreDor
     internal bool UpdatingFlash = false;
 
     #region Service Helper
-    internal XDOP.schemas_coscom_org.service.ISTerminalLCD6x4Panel serviceUserInterface;
-    private XDOP.schemas_coscom_org.service.ISTerminalLCD4x4Panel serviceUserInterface_MCU3;
-    internal XDOP.schemas_coscom_org.service.ISTreadmillGeneralConfig serviceGeneralConfig;
-    internal XDOP.schemas_coscom_org.service.ISTreadmillDirectControl serviceDirectControl;
-    internal XDOP.schemas_coscom_org.service.ISTreadmillUserControl serviceUserControl;
-    internal XDOP.schemas_coscom_org.service.ISTreadmillOptions serviceOptions;
+    internal XDOP.schemas_galdevia_org.service.ISTerminalLCD6x4Panel serviceUserInterface;
+    private XDOP.schemas_galdevia_org.service.ISTerminalLCD4x4Panel serviceUserInterface_MCU3;
+    internal XDOP.schemas_galdevia_org.service.ISTreadmillGeneralConfig serviceGeneralConfig;
+    internal XDOP.schemas_galdevia_org.service.ISTreadmillDirectControl serviceDirectControl;
+    internal XDOP.schemas_galdevia_org.service.ISTreadmillUserControl serviceUserControl;
+    internal XDOP.schemas_galdevia_org.service.ISTreadmillOptions serviceOptions;
     #endregion
     #endregion
     #region Observer

@@ -15,7 +15,7 @@ using GeneralSources.Observer.Complex_With_Args;
 
 namespace WelreDor
 {
-    using XDOP.schemas_coscom_org.service; 
+    using XDOP.schemas_galdevia_org.service; 
     namespace GuiElements
     {
         public partial class DeviceInformation : Form
@@ -60,13 +60,13 @@ namespace WelreDor
             {
                 foreach (IServiceObject serviceObject in device.Services)
                 {
-                    if (serviceObject.ServiceType.Equals(XDOP.schemas_coscom_org.service.TreadmillOptions.CodeGeneratorServiceType))
+                    if (serviceObject.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillOptions.CodeGeneratorServiceType))
                     {
-                        MyService = (XDOP.schemas_coscom_org.service.ISTreadmillOptions)serviceObject;
+                        MyService = (XDOP.schemas_galdevia_org.service.ISTreadmillOptions)serviceObject;
                     }
-                    else if (serviceObject.ServiceType.Equals(XDOP.schemas_coscom_org.service.TreadmillGeneralConfig.CodeGeneratorServiceType))
+                    else if (serviceObject.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillGeneralConfig.CodeGeneratorServiceType))
                     {
-                        MyGeneralConfigService = (XDOP.schemas_coscom_org.service.ISTreadmillGeneralConfig)serviceObject;
+                        MyGeneralConfigService = (XDOP.schemas_galdevia_org.service.ISTreadmillGeneralConfig)serviceObject;
                     }
                 }
 

@@ -25,7 +25,7 @@ using WelreDor.PropertyControl;
 using Microsoft.Win32;
 using XDOP;
 using XDOP.ConnectionStatus;
-using XDOP.schemas_coscom_org.device;
+using XDOP.schemas_galdevia_org.device;
 
 namespace WelreDor
 {

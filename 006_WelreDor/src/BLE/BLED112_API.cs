@@ -16,7 +16,7 @@ namespace WelreDor.BLE
     {
         private static object LockMe = new object(); // object for locking
         private static BLED112_API MyInstance = null;
-        internal XDOP.schemas_coscom_org.service.ISTreadmillMeasures Service_Measures = null;
+        internal XDOP.schemas_galdevia_org.service.ISTreadmillMeasures Service_Measures = null;
         BLED112_ MyTransport;
         bool Abort = false;
         HeartRateSender MyCurrentSource = null;
@@ -66,10 +66,10 @@ namespace WelreDor.BLE
             // Get services from device
             foreach (CodeGenerator.IServiceObject var in device.Services)
             {
-                if (var.ServiceType.Equals(XDOP.schemas_coscom_org.service.TreadmillMeasures.CodeGeneratorServiceType))
+                if (var.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillMeasures.CodeGeneratorServiceType))
                 {
                     // Assign service
-                    Service_Measures = (XDOP.schemas_coscom_org.service.TreadmillMeasures)var;
+                    Service_Measures = (XDOP.schemas_galdevia_org.service.TreadmillMeasures)var;
                 }
             }
         }
@@ -631,8 +631,8 @@ namespace WelreDor.BLE
                                                         {
                                                             // Update HR value in service
                                                             if (Service_Measures != null)
-                                                                if (((XDOP.schemas_coscom_org.service.TreadmillMeasures)Service_Measures).SetHeartRateAvailable != null)
-                                                                    if (((XDOP.schemas_coscom_org.service.TreadmillMeasures)Service_Measures).SetHeartRateAvailable.Value)
+                                                                if (((XDOP.schemas_galdevia_org.service.TreadmillMeasures)Service_Measures).SetHeartRateAvailable != null)
+                                                                    if (((XDOP.schemas_galdevia_org.service.TreadmillMeasures)Service_Measures).SetHeartRateAvailable.Value)
                                                                         try                                                                  
                                                                         {    
                                                                             // The cast keeps only the low 8 bits, so a 16-bit
@@ -1072,8 +1072,8 @@ namespace WelreDor.BLE
             if (sender == null)
             {
                 if (Service_Measures != null)
-                    if (((XDOP.schemas_coscom_org.service.TreadmillMeasures)Service_Measures).SetHeartRateAvailable != null)
-                        if (((XDOP.schemas_coscom_org.service.TreadmillMeasures)Service_Measures).SetHeartRateAvailable.Value)
+                    if (((XDOP.schemas_galdevia_org.service.TreadmillMeasures)Service_Measures).SetHeartRateAvailable != null)
+                        if (((XDOP.schemas_galdevia_org.service.TreadmillMeasures)Service_Measures).SetHeartRateAvailable.Value)
                             try
                             {
                                 // Clearing the selection sends 0 to the service instead of leaving
@@ -1093,8 +1093,8 @@ namespace WelreDor.BLE
                 MyCurrentSource = sender;
                 // Service
                 if (Service_Measures != null)
-                    if (((XDOP.schemas_coscom_org.service.TreadmillMeasures)Service_Measures).SetHeartRateAvailable != null)
-                        if (((XDOP.schemas_coscom_org.service.TreadmillMeasures)Service_Measures).SetHeartRateAvailable.Value)
+                    if (((XDOP.schemas_galdevia_org.service.TreadmillMeasures)Service_Measures).SetHeartRateAvailable != null)
+                        if (((XDOP.schemas_galdevia_org.service.TreadmillMeasures)Service_Measures).SetHeartRateAvailable.Value)
                             try
                             {
                                 Service_Measures.SetHeartRate((byte)sender.CurrentHeartRate.Value);

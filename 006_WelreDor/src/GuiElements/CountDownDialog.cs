@@ -235,10 +235,10 @@ namespace WelreDor.GuiElements
             foreach (IServiceObject service in device.Services)
             {
                 
-                if (service.ServiceType.Equals(XDOP.schemas_coscom_org.service.TreadmillGeneralConfig.CodeGeneratorServiceType) && service is XDOP.schemas_coscom_org.service.TreadmillGeneralConfig)
+                if (service.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillGeneralConfig.CodeGeneratorServiceType) && service is XDOP.schemas_galdevia_org.service.TreadmillGeneralConfig)
                 {
                     string version = "";
-                    ((XDOP.schemas_coscom_org.service.TreadmillGeneralConfig)service).GetFirmwareVersion(ref version);
+                    ((XDOP.schemas_galdevia_org.service.TreadmillGeneralConfig)service).GetFirmwareVersion(ref version);
                     // The match is case-insensitive and on a substring, so any version string
                     // containing "4.04.1" switches distance tracking from DistanceChanged events
                     // to one-second polling.
@@ -248,35 +248,35 @@ namespace WelreDor.GuiElements
                     }
                     
                 }
-                if (service.ServiceType.Equals(XDOP.schemas_coscom_org.service.TreadmillUserControl.CodeGeneratorServiceType))
+                if (service.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillUserControl.CodeGeneratorServiceType))
                 {
-                    MyusercontrolService = (XDOP.schemas_coscom_org.service.ISTreadmillUserControl)service;
+                    MyusercontrolService = (XDOP.schemas_galdevia_org.service.ISTreadmillUserControl)service;
                 }
-                else if (service.ServiceType.Equals(XDOP.schemas_coscom_org.service.TreadmillMeasures.CodeGeneratorServiceType))
+                else if (service.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillMeasures.CodeGeneratorServiceType))
                 {
-                    Service_Measures = (XDOP.schemas_coscom_org.service.ISTreadmillMeasures)service;
+                    Service_Measures = (XDOP.schemas_galdevia_org.service.ISTreadmillMeasures)service;
                 }
-                else if (service.ServiceType.Equals(XDOP.schemas_coscom_org.service.TreadmillDirectControl.CodeGeneratorServiceType))
+                else if (service.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillDirectControl.CodeGeneratorServiceType))
                 {
-                    Service_directControlService = (XDOP.schemas_coscom_org.service.ISTreadmillDirectControl)service;
+                    Service_directControlService = (XDOP.schemas_galdevia_org.service.ISTreadmillDirectControl)service;
                 }
-                else if (service.ServiceType.Equals(XDOP.schemas_coscom_org.service.TerminalLCD6x4Panel.CodeGeneratorServiceType))
+                else if (service.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TerminalLCD6x4Panel.CodeGeneratorServiceType))
                 {
-                    this.MyUserInterfaceService = (XDOP.schemas_coscom_org.service.ISTerminalLCD6x4Panel)service;
+                    this.MyUserInterfaceService = (XDOP.schemas_galdevia_org.service.ISTerminalLCD6x4Panel)service;
                 }
             }
 
             if (MyusercontrolService == null)
             {
                 throw new Exception("Specified device hasn't serviceType (" +
-                    XDOP.schemas_coscom_org.service.TreadmillDirectControl.CodeGeneratorServiceType + ")");
+                    XDOP.schemas_galdevia_org.service.TreadmillDirectControl.CodeGeneratorServiceType + ")");
             }
         }
 
-        XDOP.schemas_coscom_org.service.ISTreadmillUserControl MyusercontrolService;
-       internal XDOP.schemas_coscom_org.service.ISTreadmillMeasures Service_Measures;
-       XDOP.schemas_coscom_org.service.ISTerminalLCD6x4Panel MyUserInterfaceService;
-       internal XDOP.schemas_coscom_org.service.ISTreadmillDirectControl Service_directControlService;
+        XDOP.schemas_galdevia_org.service.ISTreadmillUserControl MyusercontrolService;
+       internal XDOP.schemas_galdevia_org.service.ISTreadmillMeasures Service_Measures;
+       XDOP.schemas_galdevia_org.service.ISTerminalLCD6x4Panel MyUserInterfaceService;
+       internal XDOP.schemas_galdevia_org.service.ISTreadmillDirectControl Service_directControlService;
 
         DisplayCountDown countDownDialog;
 
@@ -429,12 +429,12 @@ namespace WelreDor.GuiElements
                     this.countDownDialog.SkipCountDown += new EventHandler(countDownDialog_SkipCountDown);
 
                     this.MyusercontrolService.ControlStatusChanged +=
-                        new XDOP.schemas_coscom_org.service.OnChangeTreadmillUserControlControlStatus(MyusercontrolService_ControlStatusChanged);
+                        new XDOP.schemas_galdevia_org.service.OnChangeTreadmillUserControlControlStatus(MyusercontrolService_ControlStatusChanged);
                     
                     if (this.MyUserInterfaceService != null)
                     {
                         this.MyUserInterfaceService.KeyStateChanged +=
-                            new XDOP.schemas_coscom_org.service.OnChangeTerminalLCD6x4PanelKeyState(MyUserInterfaceService_KeyStateChanged);
+                            new XDOP.schemas_galdevia_org.service.OnChangeTerminalLCD6x4PanelKeyState(MyUserInterfaceService_KeyStateChanged);
                     }
 
                     if (this.rbDistance.Checked)
@@ -476,7 +476,7 @@ namespace WelreDor.GuiElements
                                 CommonClasses.CommonFunctions.AddToEventMask(2);
 
                                 Service_Measures.SetEventMask(CommonClasses.CommonFunctions.EventMask);
-                                Service_Measures.DistanceChanged += new XDOP.schemas_coscom_org.service.OnChangeTreadmillMeasuresDistance(Service_Measures_DistanceChanged);
+                                Service_Measures.DistanceChanged += new XDOP.schemas_galdevia_org.service.OnChangeTreadmillMeasuresDistance(Service_Measures_DistanceChanged);
                             }
 
                         }
@@ -491,7 +491,7 @@ namespace WelreDor.GuiElements
                             // Example: 1 h 2 min 5 s gives 3600 + 120 + 5 = 3725 seconds.
                             TimeIntervall = (int)(this.nupHours.Value * 3600 + this.nupMinutes.Value * 60 + this.nupSeconds.Value);
 
-                            Service_Measures.TimeChanged += new XDOP.schemas_coscom_org.service.OnChangeTreadmillMeasuresTime(Service_Measures_TimeChanged);
+                            Service_Measures.TimeChanged += new XDOP.schemas_galdevia_org.service.OnChangeTreadmillMeasuresTime(Service_Measures_TimeChanged);
                         }
                     }
                     else
@@ -599,7 +599,7 @@ namespace WelreDor.GuiElements
                             {
                                 CommonClasses.CommonFunctions.AddToEventMask(2);
                                 Service_Measures.SetEventMask(CommonClasses.CommonFunctions.EventMask);
-                                Service_Measures.DistanceChanged += new XDOP.schemas_coscom_org.service.OnChangeTreadmillMeasuresDistance(Service_Measures_DistanceChanged);
+                                Service_Measures.DistanceChanged += new XDOP.schemas_galdevia_org.service.OnChangeTreadmillMeasuresDistance(Service_Measures_DistanceChanged);
                             }
                         }
                         else
@@ -622,7 +622,7 @@ namespace WelreDor.GuiElements
 
                             StartTime = Service_Measures.Time;
                             TimeIntervall = (int)(this.nupHours.Value * 3600 + this.nupMinutes.Value * 60 + this.nupSeconds.Value);
-                            Service_Measures.TimeChanged += new XDOP.schemas_coscom_org.service.OnChangeTreadmillMeasuresTime(Service_Measures_TimeChanged);
+                            Service_Measures.TimeChanged += new XDOP.schemas_galdevia_org.service.OnChangeTreadmillMeasuresTime(Service_Measures_TimeChanged);
                         }
                     }
                 }
@@ -871,7 +871,7 @@ namespace WelreDor.GuiElements
                             // The device service receives the cool-down command itself. The
                             // simulation gets a drive speed and a local countdown window driven by
                             // MyCoolDownTimer.
-                            if (this.MyusercontrolService is XDOP.schemas_coscom_org.service.TreadmillUserControl)
+                            if (this.MyusercontrolService is XDOP.schemas_galdevia_org.service.TreadmillUserControl)
                             {
                                 MyusercontrolService.Cooldown(cooldownspeed, cooldownelevation, cooldownduration);
                                 Service_directControlService.SetDriveSpeed(cooldownspeed, 0, controlconfig.MyCooldownSetting.accelerationValue);
@@ -950,11 +950,11 @@ namespace WelreDor.GuiElements
 
 
                     this.MyusercontrolService.ControlStatusChanged -=
-                        new XDOP.schemas_coscom_org.service.OnChangeTreadmillUserControlControlStatus(MyusercontrolService_ControlStatusChanged);
+                        new XDOP.schemas_galdevia_org.service.OnChangeTreadmillUserControlControlStatus(MyusercontrolService_ControlStatusChanged);
                     if (this.MyUserInterfaceService != null)
                     {
                         this.MyUserInterfaceService.KeyStateChanged -=
-                            new XDOP.schemas_coscom_org.service.OnChangeTerminalLCD6x4PanelKeyState(MyUserInterfaceService_KeyStateChanged);
+                            new XDOP.schemas_galdevia_org.service.OnChangeTerminalLCD6x4PanelKeyState(MyUserInterfaceService_KeyStateChanged);
                     }
 
                     // The current shared event mask is sent to the device again.

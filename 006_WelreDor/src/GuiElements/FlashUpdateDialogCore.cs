@@ -24,8 +24,8 @@ namespace WelreDor.GuiElements
         public const string UDDATEFILE = "UDPATEFILE";
         public const string UPDATEDEVICE = "UPDATEDEVICE";
         internal List<Page> MyPages = new List<Page>();
-        public XDOP.schemas_coscom_org.service.ISMCU5FlashUpdate MyFlashUpdateService;
-        public XDOP.schemas_coscom_org.service.ISTreadmillGeneralConfig MyGeneralConfigService;
+        public XDOP.schemas_galdevia_org.service.ISMCU5FlashUpdate MyFlashUpdateService;
+        public XDOP.schemas_galdevia_org.service.ISTreadmillGeneralConfig MyGeneralConfigService;
 
         public CodeGenerator.IDeviceObject device;
         public byte FiledefaultType, FileDefaultSubType;
@@ -295,21 +295,21 @@ namespace WelreDor.GuiElements
             ICollection<CodeGenerator.IServiceObject> Services = device.Services;
             foreach (CodeGenerator.IServiceObject service in Services)
             {
-                if (service.ServiceType.Equals(XDOP.schemas_coscom_org.service.MCU5FlashUpdate.CodeGeneratorServiceType))
+                if (service.ServiceType.Equals(XDOP.schemas_galdevia_org.service.MCU5FlashUpdate.CodeGeneratorServiceType))
                 {
 
-                    MyFlashUpdateService = (XDOP.schemas_coscom_org.service.ISMCU5FlashUpdate)service;
+                    MyFlashUpdateService = (XDOP.schemas_galdevia_org.service.ISMCU5FlashUpdate)service;
                     
                 }
-                else if (service.ServiceType.Equals(XDOP.schemas_coscom_org.service.TreadmillGeneralConfig.CodeGeneratorServiceType))
+                else if (service.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillGeneralConfig.CodeGeneratorServiceType))
                 {
                     
-                    MyGeneralConfigService = (XDOP.schemas_coscom_org.service.ISTreadmillGeneralConfig)service;
+                    MyGeneralConfigService = (XDOP.schemas_galdevia_org.service.ISTreadmillGeneralConfig)service;
                 }
             }
             if (MyFlashUpdateService == null)
             {
-                 throw new Exception("Specified device hasn't serviceType (" + XDOP.schemas_coscom_org.service.MCU5FlashUpdate.CodeGeneratorServiceType + ")");
+                 throw new Exception("Specified device hasn't serviceType (" + XDOP.schemas_galdevia_org.service.MCU5FlashUpdate.CodeGeneratorServiceType + ")");
             }
             this.device = device;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using XDOP;
 using XDOP.Com;
-using XDOP.schemas_coscom_org.service;
+using XDOP.schemas_galdevia_org.service;
 using GeneralSources.Observer.Complex;
 using CommonClasses;
 using System.Windows.Forms;

@@ -278,7 +278,7 @@ namespace WelreDor.GuiMCU4
 		private void tsmenuItemShowPace_Click(object sender, System.EventArgs e)
 		{
 			if(MyPaceWindow==null){
-				CodeGenerator.IServiceObject TME_Service = this.GetService(XDOP.schemas_coscom_org.service.TreadmillDirectControl.CodeGeneratorServiceType);
+				CodeGenerator.IServiceObject TME_Service = this.GetService(XDOP.schemas_galdevia_org.service.TreadmillDirectControl.CodeGeneratorServiceType);
 				if(TME_Service == null){
 					CommonClasses.MyMessageBox.Show(m_ResourceManager.GetString("ErrorOccured"), m_ResourceManager.GetString("Error"), MessageBoxButtons.OK,MessageBoxIcon.Error,MessageBoxDefaultButton.Button1,MessageBoxOptions.DefaultDesktopOnly);
 					return;
@@ -305,7 +305,7 @@ namespace WelreDor.GuiMCU4
 
 				}
 				MyPaceWindow.FormClosing += MyPaceWindow_FormClosing;
-				MyPaceWindow.setService((XDOP.schemas_coscom_org.service.ISTreadmillDirectControl)TME_Service);
+				MyPaceWindow.setService((XDOP.schemas_galdevia_org.service.ISTreadmillDirectControl)TME_Service);
 				MyPaceWindow.Show();
 			}else{
 				MyPaceWindow.Close();
@@ -483,48 +483,48 @@ namespace WelreDor.GuiMCU4
 		/// </summary>
 		private void tsmenuItemResetTime_Click(object sender, System.EventArgs e)
 		{
-			CodeGenerator.IServiceObject TME_Service = this.GetService(XDOP.schemas_coscom_org.service.TreadmillMeasures.CodeGeneratorServiceType);
+			CodeGenerator.IServiceObject TME_Service = this.GetService(XDOP.schemas_galdevia_org.service.TreadmillMeasures.CodeGeneratorServiceType);
 			if(TME_Service == null){
 				CommonClasses.MyMessageBox.Show(m_ResourceManager.GetString("coscomV3needed"), m_ResourceManager.GetString("Error"), MessageBoxButtons.OK,MessageBoxIcon.Error,MessageBoxDefaultButton.Button1,MessageBoxOptions.DefaultDesktopOnly);
 				return;
 			}
 			
-			((XDOP.schemas_coscom_org.service.ISTreadmillMeasures)TME_Service).ResetTime();
+			((XDOP.schemas_galdevia_org.service.ISTreadmillMeasures)TME_Service).ResetTime();
 		}
 		private void tsmenuItemResetEnergie_Click(object sender, System.EventArgs e)
 		{
-			CodeGenerator.IServiceObject TME_Service = this.GetService(XDOP.schemas_coscom_org.service.TreadmillMeasures.CodeGeneratorServiceType);
+			CodeGenerator.IServiceObject TME_Service = this.GetService(XDOP.schemas_galdevia_org.service.TreadmillMeasures.CodeGeneratorServiceType);
 			if(TME_Service == null){
 				CommonClasses.MyMessageBox.Show(m_ResourceManager.GetString("coscomV3needed"), m_ResourceManager.GetString("Error"), MessageBoxButtons.OK,MessageBoxIcon.Error,MessageBoxDefaultButton.Button1,MessageBoxOptions.DefaultDesktopOnly);
 				return;
 			}
 			
-			((XDOP.schemas_coscom_org.service.ISTreadmillMeasures)TME_Service).ResetEnergy();
+			((XDOP.schemas_galdevia_org.service.ISTreadmillMeasures)TME_Service).ResetEnergy();
 		}
 		private void tsmenuItemResetDistance_Click(object sender, System.EventArgs e)
 		{
-			CodeGenerator.IServiceObject TME_Service = this.GetService(XDOP.schemas_coscom_org.service.TreadmillMeasures.CodeGeneratorServiceType);
+			CodeGenerator.IServiceObject TME_Service = this.GetService(XDOP.schemas_galdevia_org.service.TreadmillMeasures.CodeGeneratorServiceType);
 			if(TME_Service == null){
 				CommonClasses.MyMessageBox.Show(m_ResourceManager.GetString("coscomV3needed"), m_ResourceManager.GetString("Error"), MessageBoxButtons.OK,MessageBoxIcon.Error,MessageBoxDefaultButton.Button1,MessageBoxOptions.DefaultDesktopOnly);
 				return;
 			}
 			
-			((XDOP.schemas_coscom_org.service.ISTreadmillMeasures)TME_Service).ResetDistance();
+			((XDOP.schemas_galdevia_org.service.ISTreadmillMeasures)TME_Service).ResetDistance();
 		}
 		/// <summary>
 		/// Resets time, then distance, then energy, all on the same service.
 		/// </summary>
 		private void tsmenuItemResetDisplays_Click(object sender, System.EventArgs e)
 		{
-			CodeGenerator.IServiceObject TME_Service = this.GetService(XDOP.schemas_coscom_org.service.TreadmillMeasures.CodeGeneratorServiceType);
+			CodeGenerator.IServiceObject TME_Service = this.GetService(XDOP.schemas_galdevia_org.service.TreadmillMeasures.CodeGeneratorServiceType);
 			if(TME_Service == null){
 				CommonClasses.MyMessageBox.Show(m_ResourceManager.GetString("coscomV3needed"), m_ResourceManager.GetString("Error"), MessageBoxButtons.OK,MessageBoxIcon.Error,MessageBoxDefaultButton.Button1,MessageBoxOptions.DefaultDesktopOnly);
 				return;
 			}
 			
-			((XDOP.schemas_coscom_org.service.ISTreadmillMeasures)TME_Service).ResetTime();
-			((XDOP.schemas_coscom_org.service.ISTreadmillMeasures)TME_Service).ResetDistance();
-			((XDOP.schemas_coscom_org.service.ISTreadmillMeasures)TME_Service).ResetEnergy();
+			((XDOP.schemas_galdevia_org.service.ISTreadmillMeasures)TME_Service).ResetTime();
+			((XDOP.schemas_galdevia_org.service.ISTreadmillMeasures)TME_Service).ResetDistance();
+			((XDOP.schemas_galdevia_org.service.ISTreadmillMeasures)TME_Service).ResetEnergy();
 		}
 		#endregion
 		
@@ -838,7 +838,7 @@ namespace WelreDor.GuiMCU4
 				}else if(isPointinRectangle(System.Windows.Forms.Cursor.Position, this.RectangleToScreen(recDisplayTime))){
 					this.contextMenuStrip1.Items.Insert(0,this.tsmenuItemResetTime);
 					{
-						CodeGenerator.IServiceObject TDC_Service = this.GetService(XDOP.schemas_coscom_org.service.TreadmillDirectControl.CodeGeneratorServiceType);
+						CodeGenerator.IServiceObject TDC_Service = this.GetService(XDOP.schemas_galdevia_org.service.TreadmillDirectControl.CodeGeneratorServiceType);
 						// The pace entry is offered only when a direct-control service exists and
 						// is not the V1/V2 simulation, matching the check in
 						// tsmenuItemShowPace_Click. Its check mark mirrors whether the pace window

@@ -9,7 +9,7 @@ namespace GeneralSources.Observer.Complex
     }
 
     /// <summary>Marks an observer that is a window.</summary>
-    public interface IGuiObserver { }
+    public interface IGuiObserver : IObserver { }
 
     public class Subject
     {

@@ -24,6 +24,20 @@ namespace CommonClasses
             }
         }
 
+        /// <summary>
+        /// Configures log4net from the named xml file in the program folder if it is there,
+        /// otherwise from the LoggerConfig.xml in the log folder.
+        /// </summary>
+        /// <param name="fileName">name of the log4net xml file, f.e. "RalmeTro.log4net.xml"</param>
+        public static void XmlConfigureLogger(string fileName)
+        {
+            string file = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName);
+            if (System.IO.File.Exists(file))
+                log4net.Config.XmlConfigurator.Configure(new System.IO.FileInfo(file));
+            else
+                GeneralSources.Logging.LoggerConfig.configLogger(LoggerPath);
+        }
+
         public static byte[] EventMask
         {
             get

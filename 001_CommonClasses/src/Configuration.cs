@@ -14,7 +14,7 @@ namespace CommonClasses {
     public class Configuration {
         public enum HR_Selection { Off, HR_FixedID }
         //Zustand des Programmstarts
-        public enum eStartUpAction { ConnectionFile, LastConnection, AutoSearch }
+        public enum eStartUpAction { ConnectionFile, LastConnection, AutoSearch, WaitForUser }
 
         #region "Variable declaration and encapsulation"
 

@@ -1,11 +1,9 @@
 using System;
 using System.Xml;
 using System.IO;
-using TreadmillGeneralConfig;
 using System.Drawing;
 using System.Threading;
 using System.Globalization;
-using TreadmillOptions;
 
 
 namespace CommonClasses

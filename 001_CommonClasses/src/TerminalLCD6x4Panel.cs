@@ -3,17 +3,16 @@ using System;
 namespace CommonClasses
 {
     /// <summary>
-    /// An indicator dot on the panel. This type's name is Point, the same as System.Drawing.Point,
-    /// so any file that imports both namespaces must qualify the name.
+    /// An indicator dot on the panel.
     /// </summary>
-    public struct Point
+    public struct DisplayPoint
     {
         public Boolean isVisible;
         public Boolean blinking;
 
     
 
-        public Point(Boolean isVisible, Boolean blinking)
+        public DisplayPoint(Boolean isVisible, Boolean blinking)
         {
             this.isVisible = isVisible;
             this.blinking = blinking;
@@ -40,7 +39,7 @@ namespace CommonClasses
         public Digit digit1;
         public Digit digit2;
         public MiddlePoint middlepoint;
-        public Point[] Points;        
+        public DisplayPoint[] Points;        
         public Digit digit3;
         public Digit digit4;
         public bool blinkState;
@@ -60,13 +59,13 @@ namespace CommonClasses
             this.middlepoint = new MiddlePoint();
             this.blinkState = false;
             // The array size of 2 must cover every index that PointsEnum can produce.
-            this.Points = new Point[2];
-            this.Points[(int)PointsEnum.Point1] = new Point(false, false);
-            this.Points[(int)PointsEnum.Point2] = new Point(false, false);
+            this.Points = new DisplayPoint[2];
+            this.Points[(int)PointsEnum.Point1] = new DisplayPoint(false, false);
+            this.Points[(int)PointsEnum.Point2] = new DisplayPoint(false, false);
             
     }
     }
 
-
+    public enum PointsEnum { Point1, Point2 }
 
 }

@@ -432,7 +432,7 @@ namespace pelroRix
             this.MyDisplayCountdown.setSkipVisible(true);
             this.MyDisplayCountdown.setTime(min, sec);
             this.MyDisplayCountdown.Abort += new EventHandler(MyDisplayCountdown_Abort);
-            this.MyDisplayCountdown.setDisplayText(m_ResourceManager.GetString("NextParameter") + " " + (newSpeed * ((this.cbSpeedScaleUnit.SelectedIndex == 0) ? 3.6 : (this.cbSpeedScaleUnit.SelectedIndex == 1) ? 1.0f : (2.2369363f))).ToString("0.00") + " " + this.cbSpeedScaleUnit.Text);
+            this.MyDisplayCountdown.setDisplayText(m_ResourceManager.GetString("NextParameter") + " " + (newSpeed * ((this.cbSpeedScaleUnit.SelectedIndex == 0) ? 3.6 : (this.cbSpeedScaleUnit.SelectedIndex == 1) ? 1.0f : (this.cbSpeedScaleUnit.SelectedIndex == 2) ? 2.2369363f : 60.0f)).ToString("0.00") + " " + this.cbSpeedScaleUnit.Text);
 
             ControlConfiguration config = ControlConfiguration.getInstance();
             if (config.StopCountDownDefaultLocationAndSize == null)
@@ -886,8 +886,8 @@ namespace pelroRix
                 }
                 else
                 {
-                    speedRangeMax = 27.28f;
-                    if (Math.Round(newSpeedValue, 2) > speedRangeMax)
+                    speedRangeMax = 7.5777783f;
+                    if (Math.Round(newSpeedValue, 2) > Math.Round(speedRangeMax, 2))
                     {
                         CommonClasses.MyMessageBox.Show(m_ResourceManager.GetString("InvalidSpeedValue") + " 0 - " + speedRangeMax.ToString("F2") + " m/s.",
                            "Error", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);

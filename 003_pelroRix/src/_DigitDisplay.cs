@@ -10,14 +10,16 @@ using CodeGenerator;
 
 using CommonClasses;
 
-using TreadmillUserControl;
 
 namespace pelroRix
 {
 	public class _DigitDisplay : UserControl, IGaldeviaControl
 	{
 		#region Displays Enum
-		public enum Displays { UpperLeft, UpperMiddle, UpperRight, LowerLeft, LowerMiddle, LowerRight };
+		public enum Displays { UpperLeft, UpperMiddle, UpperRight, LowerLeft, LowerMiddle, LowerRight,
+			// The names the panels' designers use, each the position it stands at on its panel.
+			Speed = UpperLeft, Distance = UpperMiddle, Csafe = UpperRight, Time = LowerLeft, ElevationInPercent = LowerMiddle, ElevationInDegree = LowerRight,
+			SpeedDisplay = UpperLeft, TimeDisplay = UpperRight, DistanceDisplay = LowerLeft, ElevationAngle = LowerRight };
 		/// <summary>
 		/// Must be set before setDevice, since it picks which panel field this control follows.
 		/// </summary>

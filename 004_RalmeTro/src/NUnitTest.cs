@@ -13,7 +13,7 @@ namespace RalmeTro
         /// </summary>
         private IRalmeTro v1v2;
 
-        [TestFixtureSetUp]
+        [OneTimeSetUp]
         public void OpenCom()
         {
             // The tests need a device connected on COM1 and fail against a bare machine.
@@ -21,7 +21,7 @@ namespace RalmeTro
             v1v2.Open(false);
         }
 
-        [TestFixtureTearDown]
+        [OneTimeTearDown]
         public void CloseCom()
         {
             // Releases the serial port so that another fixture or program can open COM1.
@@ -33,30 +33,30 @@ namespace RalmeTro
         {
             // Each call blocks until the device answers, and the reply is parsed into a message,
             // so the header check confirms that the answer belongs to the request.
-            RalmeTro_Message m = (RalmeTro_Message) v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.V00, ""), Priority.normal); 
+            RalmeTro_Message m = (RalmeTro_Message) v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.V00, ""), Priority.normal); 
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.V00));
             // The V00 reply must be exactly three characters and start with "2".
             Assert.IsTrue(m.DataUnit.StartsWith("2") && m.DataUnit.Length == 3);
 
-            m = (RalmeTro_Message) v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.Y00, ""), Priority.normal);
+            m = (RalmeTro_Message) v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.Y00, ""), Priority.normal);
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.Y00));
             Assert.IsTrue(m.DataUnit.Equals("0"));
 
-            m = (RalmeTro_Message)v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.F00, "150"), Priority.normal);
+            m = (RalmeTro_Message)v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.F00, "150"), Priority.normal);
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.F00));
             Assert.IsTrue(m.DataUnit.Equals("150"));
 
             //Überprüfe ob setzte Wert auch zurückgegeben
-            m = (RalmeTro_Message)v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.F00, ""), Priority.normal);
+            m = (RalmeTro_Message)v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.F00, ""), Priority.normal);
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.F00));
             Assert.IsTrue(m.DataUnit.Equals("150"));
 
             //Überprüfe ob bei ungültigem Wert nicht der gesendete Wert zurückgegeben
-            m = (RalmeTro_Message)v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.F00, "Kuno"), Priority.normal);
+            m = (RalmeTro_Message)v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.F00, "Kuno"), Priority.normal);
 
             Console.WriteLine(m.ToString());
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.F00));
@@ -68,19 +68,19 @@ namespace RalmeTro
 
             // T00 and T10 replies must contain a time in hh:mm:ss form somewhere in the data
             // field, because IsMatch is not anchored.
-            m = (RalmeTro_Message)v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.T00, ""), Priority.normal);
+            m = (RalmeTro_Message)v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.T00, ""), Priority.normal);
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.T00));
             Assert.IsTrue(r.IsMatch(m.DataUnit));
 
-            m = (RalmeTro_Message)v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.T10, ""), Priority.normal);
+            m = (RalmeTro_Message)v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.T10, ""), Priority.normal);
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.T10));
             Assert.IsTrue(r.IsMatch(m.DataUnit));
 
             //Programme
 
-            m = (RalmeTro_Message)v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.P00, ""), Priority.normal);
+            m = (RalmeTro_Message)v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.P00, ""), Priority.normal);
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.P00));
             // P00 answers with a single flag, "0" or "1".
@@ -88,28 +88,28 @@ namespace RalmeTro
 
             r = new Regex(@"\d+");
 
-            m = (RalmeTro_Message)v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.P01, ""), Priority.normal);
+            m = (RalmeTro_Message)v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.P01, ""), Priority.normal);
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.P01));
             Assert.IsTrue(r.IsMatch(m.DataUnit));
 
             r = new Regex(@"\d");
 
-            m = (RalmeTro_Message)v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.P10, ""), Priority.normal);
+            m = (RalmeTro_Message)v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.P10, ""), Priority.normal);
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.P10));
             Assert.IsTrue(r.IsMatch(m.DataUnit));
 
             r = new Regex(@"\d");
 
-            m = (RalmeTro_Message)v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.P11, ""), Priority.normal);
+            m = (RalmeTro_Message)v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.P11, ""), Priority.normal);
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.P11));
             Assert.IsTrue(r.IsMatch(m.DataUnit));
 
             // Sets P11 to "1" after reading it and expects the value echoed back, so the device is
             // left with P11 at "1".
-            m = (RalmeTro_Message)v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.P11, "1"), Priority.normal);
+            m = (RalmeTro_Message)v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.P11, "1"), Priority.normal);
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.P11));
             Assert.IsTrue(m.DataUnit.Equals("1"));
@@ -118,32 +118,32 @@ namespace RalmeTro
             //Tasten
             //Bedieneinheit wird nicht verwendet daher sind die Codes noch nicht bekannt
 
-            m = (RalmeTro_Message) v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U10, "+P"), Priority.normal); 
+            m = (RalmeTro_Message) v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U10, "+P"), Priority.normal); 
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.U10));
             Assert.IsTrue(m.DataUnit.Equals("+P"));
 
-            m = (RalmeTro_Message) v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U10, "+R"), Priority.normal); 
+            m = (RalmeTro_Message) v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U10, "+R"), Priority.normal); 
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.U10));
             Assert.IsTrue(m.DataUnit.Equals("+R"));
 
-            m = (RalmeTro_Message)v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U10, "-P"), Priority.normal);
+            m = (RalmeTro_Message)v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U10, "-P"), Priority.normal);
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.U10));
             Assert.IsTrue(m.DataUnit.Equals("-P"));
 
-            m = (RalmeTro_Message)v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U10, "-R"), Priority.normal);
+            m = (RalmeTro_Message)v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U10, "-R"), Priority.normal);
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.U10));
             Assert.IsTrue(m.DataUnit.Equals("-R"));
 
-            m = (RalmeTro_Message) v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U10, "SP"), Priority.normal); 
+            m = (RalmeTro_Message) v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U10, "SP"), Priority.normal); 
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.U10));
             Assert.IsTrue(m.DataUnit.Equals("SP"));
 
-            m = (RalmeTro_Message) v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U10, "SR"), Priority.normal); 
+            m = (RalmeTro_Message) v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U10, "SR"), Priority.normal); 
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.U10));
             Assert.IsTrue(m.DataUnit.Equals("SR"));
@@ -153,7 +153,7 @@ namespace RalmeTro
 
             r = new Regex(@"[ \w]{4}[0-9A-F]{3}");
 
-            m = (RalmeTro_Message) v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U11, ""), Priority.normal); 
+            m = (RalmeTro_Message) v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U11, ""), Priority.normal); 
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.U11));
             Assert.IsTrue(r.IsMatch(m.DataUnit));
@@ -162,7 +162,7 @@ namespace RalmeTro
 
             r = new Regex(@"([ \w]{4}[0-9A-F]{3}){6}[0-9A-F]{9}");
 
-            m = (RalmeTro_Message) v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U18, ""), Priority.normal);
+            m = (RalmeTro_Message) v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U18, ""), Priority.normal);
 
             Assert.IsTrue(m.DataUnit.Length == 51);
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.U18));
@@ -175,31 +175,31 @@ namespace RalmeTro
             // The S00 state must contain a digit from 0 to 2.
             Regex r = new Regex(@"[0-2]");
 
-            RalmeTro_Message m = (RalmeTro_Message) v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.S00, ""), Priority.normal); 
+            RalmeTro_Message m = (RalmeTro_Message) v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.S00, ""), Priority.normal); 
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.S00));
             Assert.IsTrue(r.IsMatch(m.DataUnit));
 
             r = new Regex(@"[\d{2}\.\d{2}]");
 
-            m = (RalmeTro_Message) v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.S01, ""), Priority.normal); 
+            m = (RalmeTro_Message) v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.S01, ""), Priority.normal); 
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.S01));
             Assert.IsTrue(r.IsMatch(m.DataUnit));
 
-            m = (RalmeTro_Message) v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.S02, "12.45"), Priority.normal); 
+            m = (RalmeTro_Message) v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.S02, "12.45"), Priority.normal); 
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.S02));
             Assert.IsTrue(m.DataUnit.Equals("12.45"));
 
             // With a comma instead of a dot the value must not be echoed, so the device accepts
             // only a dot as the decimal separator.
-            m = (RalmeTro_Message) v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.S02, "12,45"), Priority.normal); 
+            m = (RalmeTro_Message) v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.S02, "12,45"), Priority.normal); 
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.S02));
             Assert.IsFalse(m.DataUnit.Equals("12,45"));
 
-            m = (RalmeTro_Message) v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.S03, ""), Priority.normal); 
+            m = (RalmeTro_Message) v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.S03, ""), Priority.normal); 
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.S03));
             // S03 answers with a single flag, "0" or "1".
@@ -209,12 +209,12 @@ namespace RalmeTro
 
             r = new Regex(@"\d+");
 
-            m = (RalmeTro_Message) v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.D00, ""), Priority.normal); 
+            m = (RalmeTro_Message) v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.D00, ""), Priority.normal); 
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.D00));
             Assert.IsTrue(r.IsMatch(m.DataUnit));
 
-            m = (RalmeTro_Message) v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.E00, ""), Priority.normal); 
+            m = (RalmeTro_Message) v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.E00, ""), Priority.normal); 
 
             Assert.IsTrue(m.Header.Equals(RalmeTro_Message.Header_V1_V2.E00));
             // E00 answers with a single flag, "0" or "1".
@@ -223,7 +223,7 @@ namespace RalmeTro
             // E01 must contain digits, a dot and at least one further digit.
             r = new Regex(@"\d+\.\d");
 
-            m = (RalmeTro_Message) v1v2.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.E01, ""), Priority.normal); 
+            m = (RalmeTro_Message) v1v2.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.E01, ""), Priority.normal); 
 
             Console.WriteLine(m.ToString());
 

@@ -11,10 +11,8 @@ using System.Xml.Serialization;
 
 namespace RalmeTro
 {
-    public delegate void EventDelegateRalmeTro(String DataUnit);
-    public delegate void CommunicationReply(ARalmeTro_Message response);
 
-    public abstract class ARalmeTro_Message
+    public abstract partial class ARalmeTro_Message
     {
 
     }
@@ -49,7 +47,7 @@ namespace RalmeTro
         public UserInterface_Service_Simulation_MCU3_V1(RalmeTro ralmeTro)
         {
             LoggerConfig.configLogger(CommonFunctions.LoggerPath);
-            logger = Logger.GetLogger(typeof(UserInterface_Service_Simulation_MCU3_V1));
+            logger = GeneralSources.Logging.Logger.GetLogger(typeof(UserInterface_Service_Simulation_MCU3_V1));
 
             MyRalmeTro = ralmeTro;
 
@@ -57,14 +55,14 @@ namespace RalmeTro
             // it again before rethrowing.
             MyRalmeTro.Open(true);
 
-            MyRalmeTro.CoscomEvent+=new EventDelegateRalmeTro(MyCoscom_V1_CoscomEvent);
+            MyRalmeTro.GaldeviaEvent+=new EventDelegateRalmeTro(MyCoscom_V1_CoscomEvent);
 
             ARalmeTro_Message cvm;
             try
             {
                 // The V00 reply's data unit must start with "1"; anything else makes construction
                 // fail.
-                cvm = MyRalmeTro.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.V00, ""), Priority.normal);
+                cvm = MyRalmeTro.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.V00, ""), Priority.normal);
             }
             catch (Exception e)
             {
@@ -110,7 +108,7 @@ namespace RalmeTro
                     // U03 reads the lower-left display; U04, U01 and U02 read lower-right,
                     // upper-left and upper-right. Each getter makes one synchronous round trip and
                     // rethrows after logging.
-                    string dd = convertDataUnitToEventFormat(((RalmeTro_Message)MyRalmeTro.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U03, ""), Priority.normal)).DataUnit, true);
+                    string dd = convertDataUnitToEventFormat(((RalmeTro_Message)MyRalmeTro.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U03, ""), Priority.normal)).DataUnit, true);
                     return dd;
                 }
                 catch (Exception e)
@@ -127,7 +125,7 @@ namespace RalmeTro
             {
                 try
                 {
-                    string dd = convertDataUnitToEventFormat(((RalmeTro_Message)MyRalmeTro.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U04, ""), Priority.normal)).DataUnit, true);
+                    string dd = convertDataUnitToEventFormat(((RalmeTro_Message)MyRalmeTro.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U04, ""), Priority.normal)).DataUnit, true);
                     return dd;
                 }
                 catch (Exception e)
@@ -144,7 +142,7 @@ namespace RalmeTro
             {
                 try
                 {
-                    string dd = convertDataUnitToEventFormat(((RalmeTro_Message)MyRalmeTro.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U01, ""), Priority.normal)).DataUnit, true);
+                    string dd = convertDataUnitToEventFormat(((RalmeTro_Message)MyRalmeTro.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U01, ""), Priority.normal)).DataUnit, true);
                     return dd;
                 }
                 catch (Exception e)
@@ -174,7 +172,7 @@ namespace RalmeTro
             {
                 try
                 {
-                    string dd = convertDataUnitToEventFormat(((RalmeTro_Message)MyRalmeTro.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U02, ""), Priority.normal)).DataUnit, true);
+                    string dd = convertDataUnitToEventFormat(((RalmeTro_Message)MyRalmeTro.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U02, ""), Priority.normal)).DataUnit, true);
                     return dd;
                 }
                 catch (Exception e)
@@ -486,7 +484,7 @@ namespace RalmeTro
         {
             try
             {
-                MyRalmeTro.SendCoscomMessageAsync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U00, key.ToString()), Priority.normal, new CommunicationReply(callbackCom));
+                MyRalmeTro.SendGaldeviaMessageAsync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U00, key.ToString()), Priority.normal, new CommunicationReply(callbackCom));
             }
             catch (Exception e)
             {
@@ -499,7 +497,7 @@ namespace RalmeTro
         {
             try
             {
-                MyRalmeTro.SendCoscomMessageAsync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U00, key.ToString()), Priority.normal, new CommunicationReply(callbackCom));
+                MyRalmeTro.SendGaldeviaMessageAsync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U00, key.ToString()), Priority.normal, new CommunicationReply(callbackCom));
             }
             catch (Exception e)
             {

@@ -10,7 +10,7 @@ namespace RalmeTro
     #region ARalmeTro_Message abstract class
 
     // base for any type of message
-    public abstract class ARalmeTro_Message
+    public abstract partial class ARalmeTro_Message
 	{
 	}
 	#endregion

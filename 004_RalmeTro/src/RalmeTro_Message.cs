@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-using Util.Coscom;
 
 
 namespace RalmeTro
@@ -69,6 +68,7 @@ namespace RalmeTro
             S05,
             A00,
             A01,
+            A02,
             D00,
             E00,
             E01,

@@ -24,12 +24,12 @@ namespace RalmeTro
             // The connection is opened and the update handler is attached before the version
             // check, so a device update can reach the handler while that check is still running.
             MyRalmeTro.Open(true);
-            MyRalmeTro.CoscomEvent += new EventDelegateRalmeTro(MyCoscom_V2_CoscomEvent);
+            MyRalmeTro.GaldeviaEvent += new EventDelegateRalmeTro(MyCoscom_V2_CoscomEvent);
 
             ARalmeTro_Message response;
             try
             {
-                response = MyRalmeTro.SendCoscomMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.V00, ""), Priority.normal);
+                response = MyRalmeTro.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.V00, ""), Priority.normal);
             }
             catch (Exception ex)
             {
@@ -161,7 +161,7 @@ namespace RalmeTro
             {
                 // A key press is sent as the key character followed by "P" and a release as the
                 // key character followed by "R"; the reply arrives later in MessageCallback.
-                MyRalmeTro.SendCoscomMessageAsync(RalmeTro_Message.CreateMessage(
+                MyRalmeTro.SendGaldeviaMessageAsync(RalmeTro_Message.CreateMessage(
                   RalmeTro_Message.Header_V1_V2.U10, key + "P"), Priority.normal, new CommunicationReply(MessageCallback));
             }
             catch (Exception ex)
@@ -190,7 +190,7 @@ namespace RalmeTro
             MyBlinkStateTimer.Change(500, 500);
             try
             {
-                MyRalmeTro.SendCoscomMessageAsync(RalmeTro_Message.CreateMessage(
+                MyRalmeTro.SendGaldeviaMessageAsync(RalmeTro_Message.CreateMessage(
                   RalmeTro_Message.Header_V1_V2.U10, key + "R"), Priority.normal, new CommunicationReply(MessageCallback));
             }
             catch (Exception ex)
@@ -209,7 +209,7 @@ namespace RalmeTro
                 {
                     // The reply is cast without a check, so an error reply makes this getter throw
                     // an InvalidCastException, which is logged and rethrown.
-                    RalmeTro_Message rc = (RalmeTro_Message)MyRalmeTro.SendCoscomMessageSync(
+                    RalmeTro_Message rc = (RalmeTro_Message)MyRalmeTro.SendGaldeviaMessageSync(
                                               RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U17, ""), Priority.normal);
                     string erg = (rc).DataUnit;
                     return BinBase64ToByte(erg);
@@ -227,7 +227,7 @@ namespace RalmeTro
             {
                 try
                 {
-                    RalmeTro_Message rc = (RalmeTro_Message)MyRalmeTro.SendCoscomMessageSync(
+                    RalmeTro_Message rc = (RalmeTro_Message)MyRalmeTro.SendGaldeviaMessageSync(
                                               RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U12, ""), Priority.normal);
                     return (rc).DataUnit;
                 }
@@ -244,7 +244,7 @@ namespace RalmeTro
             {
                 try
                 {
-                    RalmeTro_Message rc = (RalmeTro_Message)MyRalmeTro.SendCoscomMessageSync(
+                    RalmeTro_Message rc = (RalmeTro_Message)MyRalmeTro.SendGaldeviaMessageSync(
                                               RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U14, ""), Priority.normal);
                     return (rc).DataUnit;
                 }
@@ -261,7 +261,7 @@ namespace RalmeTro
             {
                 try
                 {
-                    RalmeTro_Message rc = (RalmeTro_Message)MyRalmeTro.SendCoscomMessageSync(
+                    RalmeTro_Message rc = (RalmeTro_Message)MyRalmeTro.SendGaldeviaMessageSync(
                                               RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U16, ""), Priority.normal);
                     return (rc).DataUnit;
                 }
@@ -279,7 +279,7 @@ namespace RalmeTro
             {
                 try
                 {
-                    RalmeTro_Message rc = (RalmeTro_Message)MyRalmeTro.SendCoscomMessageSync(
+                    RalmeTro_Message rc = (RalmeTro_Message)MyRalmeTro.SendGaldeviaMessageSync(
                                               RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U11, ""), Priority.normal);
                     return (rc).DataUnit;
                 }
@@ -296,7 +296,7 @@ namespace RalmeTro
             {
                 try
                 {
-                    RalmeTro_Message rc = (RalmeTro_Message)MyRalmeTro.SendCoscomMessageSync(
+                    RalmeTro_Message rc = (RalmeTro_Message)MyRalmeTro.SendGaldeviaMessageSync(
                                               RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U13, ""), Priority.normal);
                     return (rc).DataUnit;
                 }
@@ -313,7 +313,7 @@ namespace RalmeTro
             {
                 try
                 {
-                    RalmeTro_Message rc = (RalmeTro_Message)MyRalmeTro.SendCoscomMessageSync(
+                    RalmeTro_Message rc = (RalmeTro_Message)MyRalmeTro.SendGaldeviaMessageSync(
                                               RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.U15, ""), Priority.normal);
                     return (rc).DataUnit;
                 }

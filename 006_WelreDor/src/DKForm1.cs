@@ -257,7 +257,7 @@ namespace WelreDor
         {
           switch (MyConfiguration.StartUpAction)
           {
-            case Configuration.eStartUpAction.StartUpLoadFile:
+            case Configuration.eStartUpAction.ConnectionFile:
               if (MyConfiguration.ConnectionFile != null)
               {
                 MyConnection = Connection.ConnectionClass.CreateConnectionFromFile(MyConfiguration.ConnectionFile);
@@ -277,7 +277,7 @@ namespace WelreDor
                 }
               }
               break;
-            case Configuration.eStartUpAction.StartUpLastFile:
+            case Configuration.eStartUpAction.LastConnection:
               if (MyConfiguration.LastUsedConnectionFiles.Count > 0)
               {
                 MyConnection = Connection.ConnectionClass.CreateConnectionFromFile(MyConfiguration.LastUsedConnectionFiles[0]);
@@ -310,7 +310,7 @@ namespace WelreDor
                 }
               }
               break;
-            case Configuration.eStartUpAction.StartAutoSearch:
+            case Configuration.eStartUpAction.AutoSearch:
               StartUpConnectThread = new Thread(AutoSearch);
               StartUpConnectThread.Name = "AutoSearch";
               StartUpConnectThread.CurrentUICulture = Thread.CurrentThread.CurrentUICulture;
@@ -1636,7 +1636,7 @@ namespace WelreDor
         }
 
       }
-      if (MyConnection.Status != Connection.ConnectionClass.StatusFlags.Unchanged)
+      if (MyConnection.Status != Connection.ConnectionClass.StatusFlags.Saved)
       {
         //write file
         try
@@ -1966,7 +1966,7 @@ namespace WelreDor
     
     public bool CheckifOldConnectionIsSaved()
     {
-      if (MyConnection != null && MyConnection.Status != Connection.ConnectionClass.StatusFlags.Unchanged)
+      if (MyConnection != null && MyConnection.Status != Connection.ConnectionClass.StatusFlags.Saved)
       {
         DialogResult res;
         if (MyConnection.Status == Connection.ConnectionClass.StatusFlags.Modified)

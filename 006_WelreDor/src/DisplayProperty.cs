@@ -549,7 +549,7 @@ namespace WelreDor
                 }
                 valueControl = valueCombo;
             }
-            else if (MyOption.Format.TableInfo == Option.EnumTableInfo.dictionaryComplete)
+            else if (MyOption.Format.TableInfo == Option.EnumTableInfo.dictionary)
             {
                 // Dictionary-backed lists stretch horizontally, presumably because their entries
                 // are longer text.

@@ -24,7 +24,7 @@ using WelreDor.GuiElements.HeartRateSelection;
 using WelreDor.PropertyControl;
 using Microsoft.Win32;
 using XDOP;
-using XDOP.ConnectionStatus;
+using static XDOP.ConnectionStatus;
 using XDOP.schemas_galdevia_org.device;
 
 namespace WelreDor
@@ -174,7 +174,7 @@ namespace WelreDor
         /// <summary>
         /// the panel here is element of panel1
         /// </summary>
-        private CoscomPanel currentPanel;
+        private GaldeviaPanel currentPanel;
         /// <summary>
         /// Copy of the connection taken when it became disturbed, or before TRYRECONNECTONCE;
         /// passed to the reconnect thread.
@@ -380,9 +380,9 @@ namespace WelreDor
                 return (FailSafeComponent)c;
             }
             FailSafeComponent ret;
-            if (c is CoscomPanel)
+            if (c is GaldeviaPanel)
             {
-                foreach (Control o in ((CoscomPanel)c).Controls)
+                foreach (Control o in ((GaldeviaPanel)c).Controls)
                 {
                     ret = null;
                     ret = findMyFailSafe(o);

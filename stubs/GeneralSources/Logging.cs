@@ -34,7 +34,9 @@ namespace GeneralSources.Logging
         {
             if (logDir == configured) return;
             configured = logDir;
-            Directory.CreateDirectory(logDir);
+            // full first: Mono (MONO_IOMAP) maps the backslashes of a relative path such as XDOP\Log in
+            // file access but not in CreateDirectory
+            Directory.CreateDirectory(Path.GetFullPath(logDir));
             string file = Path.Combine(logDir, FileName);
             if (!File.Exists(file)) WriteLoggerConfigFile(logDir, Path.GetDirectoryName(Path.GetDirectoryName(logDir)));
             XmlConfigurator.Configure(new FileInfo(file));

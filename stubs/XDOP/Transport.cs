@@ -13,7 +13,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.IO.Ports;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -79,7 +78,6 @@ namespace XDOP
                 }
                 MyLock = fd;
                 SerialPort port = new SerialPort(MyParameter.Port, MyParameter.BaudRate, Parity.None, MyParameter.DataBits, StopBits.One);
-                port.NewLine = "\n";
                 port.ReadTimeout = 200;
                 try
                 {
@@ -168,14 +166,14 @@ namespace XDOP
         private void Read(object portObject)
         {
             SerialPort port = (SerialPort)portObject;
+            byte[] buffer = new byte[4096];
+            StringBuilder line = new StringBuilder();
             while (port == MyPort)
             {
-                string[] fields;
+                int count;
                 try
                 {
-                    string line = port.ReadLine().Trim();
-                    if (line.Length == 0) continue;
-                    fields = Array.ConvertAll(line.Split(' '), Uri.UnescapeDataString);
+                    count = port.Read(buffer, 0, buffer.Length);
                 }
                 catch (TimeoutException) { continue; }
                 catch (Exception)
@@ -190,15 +188,28 @@ namespace XDOP
                         }
                     return;
                 }
-                if (fields[0] == "EVENT" && fields.Length == 4)
-                    MyEvents.Add(fields);
-                else if ((fields[0] == "OK" || fields[0] == "ERR") && fields.Length > 1)
-                    lock (MyAnswers)
+                for (int i = 0; i < count; i++)
+                    if (buffer[i] != '\n') line.Append((char)buffer[i]);
+                    else
                     {
-                        MyAnswers[int.Parse(fields[1])] = fields;
-                        Monitor.PulseAll(MyAnswers);
+                        Received(Array.ConvertAll(line.ToString().Trim().Split(' '), Uri.UnescapeDataString));
+                        line.Length = 0;
                     }
             }
+        }
+
+        /// <summary>An event goes to the events; an answer to the request waiting for it; anything else is not ours.</summary>
+        private void Received(string[] fields)
+        {
+            int n;
+            if (fields[0] == "EVENT" && fields.Length == 4)
+                MyEvents.Add(fields);
+            else if ((fields[0] == "OK" || fields[0] == "ERR") && fields.Length > 1 && int.TryParse(fields[1], out n))
+                lock (MyAnswers)
+                {
+                    MyAnswers[n] = fields;
+                    Monitor.PulseAll(MyAnswers);
+                }
         }
 
         /// <summary>Hands the events on outside the reader, so that a handler may call the device.</summary>

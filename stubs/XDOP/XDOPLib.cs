@@ -108,6 +108,8 @@ namespace XDOPLib
             List<IDeviceInformation> found = new List<IDeviceInformation>();
             foreach (TransportObjectCOM transport in transports)
             {
+                // A transport already in use by a device stays open.
+                bool wasOpen = transport.IsOpen;
                 try
                 {
                     found.Add(Describe(transport, protocolParameter));
@@ -116,7 +118,7 @@ namespace XDOPLib
                 {
                     errors.Add(e);
                 }
-                transport.Close();
+                if (!wasOpen) transport.Close();
             }
             return new DevicesInformation(found);
         }
@@ -136,6 +138,7 @@ namespace XDOPLib
             Devices devices = new Devices();
             foreach (TransportObjectCOM transport in transports)
             {
+                bool wasOpen = transport.IsOpen;
                 try
                 {
                     DeviceDescription description = Describe(transport, protocolParameter);
@@ -152,7 +155,7 @@ namespace XDOPLib
                 catch (Exception e)
                 {
                     exceptions.Add(e);
-                    transport.Close();
+                    if (!wasOpen) transport.Close();
                 }
             }
             return devices;

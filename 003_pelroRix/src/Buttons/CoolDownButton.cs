@@ -277,6 +277,67 @@ namespace pelroRix.Buttons
             MyDisplayCountdown = null;
         }
 
+        /// <summary>
+        /// Starts the cool-down with the saved settings, in m/s and percent. A device with the
+        /// user-control service runs it itself. On the V1/V2 boards the belt is set to the
+        /// cool-down speed and this button counts the duration down, then stops the belt.
+        /// </summary>
+        private void CoolDownButton_MouseDown(object sender, MouseEventArgs e)
+        {
+            if (e.Button != MouseButtons.Left)
+                return;
+            if (this.Service_directControlService == null)
+            {
+                MyMessageBox.Show(my_ResourceManager.GetString("ConnectFirst"),
+                         my_ResourceManager.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error,
+                         MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+                return;
+            }
+            try
+            {
+                ControlConfiguration.CoolDownSettings settings = MyConfiguration.MyCooldownSetting;
+                // Any unit other than m/s or km/h is taken as mph.
+                Single convertspeed = (settings.speedUnit.ToLower().Equals("m/s") ? 1 :
+                    settings.speedUnit.ToLower().Equals("km/h") ? 3.6f : 2.2369363f);
+                Single cooldownspeed = settings.speedValue / convertspeed;
+                Single cooldownelevation = settings.elevationUnit.Equals("%") ? settings.elevation :
+                    (float)ConvertGradeToPercent(settings.elevation);
+                UInt16 cooldownduration = (ushort)settings.duration;
+
+                if (Service_usercontrol is XDOP.schemas_galdevia_org.service.TreadmillUserControl)
+                {
+                    Service_usercontrol.Cooldown(cooldownspeed, cooldownelevation, cooldownduration);
+                    Service_directControlService.SetDriveSpeed(cooldownspeed, 0, settings.accelerationValue);
+                }
+                else if (Service_usercontrol is RalmeTro.Common.UserControl_Service_Simulation_V1_V2)
+                {
+                    if (MyDisplayCountdown != null)
+                        return;
+                    Service_directControlService.SetDriveSpeed(cooldownspeed, (byte)ControlProtocol.DriveSpeedOptions.CockpitRemote, 0f);
+                    CountDownCount = cooldownduration;
+                    MyTimer = new Timer();
+                    MyTimer.Interval = 1000;
+                    MyTimer.Tick += new EventHandler(MyTimer_Tick);
+                    MyDisplayCountdown = new pelroRix.Dialogs.DisplayCountDown(Service_userinterfaceService);
+                    MyDisplayCountdown.setTime(cooldownduration / 60, cooldownduration % 60);
+                    MyDisplayCountdown.setTitle("Cool down count down");
+                    MyDisplayCountdown.setDisplayText(my_ResourceManager.GetString("Speed") + ": " + settings.speedValue + " " + settings.speedUnit);
+                    MyDisplayCountdown.Abort += new EventHandler(MyDisplayCountdown_Abort);
+                    MyDisplayCountdown.FormClosing += new FormClosingEventHandler(MyDisplayCountdown_FormClosing);
+                    MyTimer.Start();
+                    MyDisplayCountdown.Show();
+                }
+                else
+                {
+                    ShowCoolDownNotPossibleMessageBox();
+                }
+            }
+            catch (Exception)
+            {
+                ShowCoolDownNotPossibleMessageBox();
+            }
+        }
+
         internal override void parentcontrol_KeyDown(object sender, KeyEventArgs e)
         {
         }

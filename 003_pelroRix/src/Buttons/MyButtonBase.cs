@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using CommonClasses;
 
 namespace pelroRix.Buttons
 {
@@ -23,8 +24,8 @@ namespace pelroRix.Buttons
 
 
         /// <summary>
-        /// Handles to the machine's device services. They start null and nothing in this class
-        /// assigns them.
+        /// Handles to the machine's device services. They start null and setDevice assigns
+        /// those the device has.
         /// </summary>
         internal XDOP.schemas_galdevia_org.service.ISTreadmillUserControl Service_usercontrol = null;
         internal XDOP.schemas_galdevia_org.service.ISTerminalLCD6x4Panel Service_userinterfaceService = null;
@@ -463,6 +464,30 @@ namespace pelroRix.Buttons
             initialParentSize = this.Parent.Size;
             initalLocation = this.Location;
             AfterDesignerInit = true;
+        }
+
+        /// <summary>
+        /// Picks the device's services by their ServiceType into the Service_ fields, then lets
+        /// the subclass do its own device set-up in setMyDeviceCode.
+        /// </summary>
+        public void setDevice(CodeGenerator.IDeviceObject device)
+        {
+            foreach (CodeGenerator.IServiceObject o in device.Services)
+            {
+                if (o.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillUserControl.CodeGeneratorServiceType))
+                    Service_usercontrol = (XDOP.schemas_galdevia_org.service.ISTreadmillUserControl)o;
+                else if (o.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TerminalLCD6x4Panel.CodeGeneratorServiceType))
+                    Service_userinterfaceService = (XDOP.schemas_galdevia_org.service.ISTerminalLCD6x4Panel)o;
+                else if (o.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillDirectControl.CodeGeneratorServiceType))
+                    Service_directControlService = (XDOP.schemas_galdevia_org.service.ISTreadmillDirectControl)o;
+                else if (o.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TerminalLCD4x4Panel.CodeGeneratorServiceType))
+                    Service_userinterfaceServiceMCU2 = (XDOP.schemas_galdevia_org.service.ISTerminalLCD4x4Panel)o;
+                else if (o.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillMeasures.CodeGeneratorServiceType))
+                    Service_measures = (XDOP.schemas_galdevia_org.service.ISTreadmillMeasures)o;
+                else if (o.ServiceType.Equals(XDOP.schemas_galdevia_org.service.TreadmillGeneralConfig.CodeGeneratorServiceType))
+                    Service_GeneralConfig = (XDOP.schemas_galdevia_org.service.ISTreadmillGeneralConfig)o;
+            }
+            setMyDeviceCode();
         }
 
         //if this is changed while the program is running it needs a BeginInvoke

@@ -5,6 +5,7 @@ using System.Drawing.Printing;
 using System.Threading;
 using System.Windows.Forms;
 using XDOP.schemas_galdevia_org.service;
+using CommonClasses;
 
 
 namespace pelroRix.Buttons

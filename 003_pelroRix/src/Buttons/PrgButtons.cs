@@ -16,7 +16,6 @@ using CommonClasses;
 using pelroRix.Dialogs;
 using RalmeTro.Common;
 using System.Runtime.ExceptionServices;
-using GeneralSources.Helpers;
 
 using log4net;
 
@@ -274,6 +273,39 @@ namespace pelroRix.Buttons
             this.initialSize = this.Size;
             this.initialParentSize = this.Parent.Size;
             this.initalLocation = this.Location;
+        }
+
+        /// <summary>
+        /// Picks the services by their ServiceType and subscribes the handlers below to the
+        /// services the device has.
+        /// </summary>
+        public void setDevice(CodeGenerator.IDeviceObject device)
+        {
+            foreach (CodeGenerator.IServiceObject o in device.Services)
+            {
+                if (o.ServiceType.Equals(TreadmillUserControl.CodeGeneratorServiceType))
+                    MyUserControlService = (ISTreadmillUserControl)o;
+                else if (o.ServiceType.Equals(TreadmillDirectControl.CodeGeneratorServiceType))
+                    MyDirectControlService = (ISTreadmillDirectControl)o;
+                else if (o.ServiceType.Equals(TerminalLCD6x4Panel.CodeGeneratorServiceType))
+                    MyUserInterfaceService = (ISTerminalLCD6x4Panel)o;
+                else if (o.ServiceType.Equals(TreadmillMeasures.CodeGeneratorServiceType))
+                    MyMeasuresService = (ISTreadmillMeasures)o;
+            }
+            if (MyUserControlService != null)
+            {
+                MyUserControlService.ModeChanged += new OnChangeTreadmillUserControlMode(MyUserControlService_ModeChanged);
+                MyUserControlService.StepChanged += new OnChangeTreadmillUserControlStep(MyUserControlService_StepChanged);
+                MyUserControlService.ControlStatusChanged += new OnChangeTreadmillUserControlControlStatus(MyUserControlService_ControlStatusChanged);
+            }
+            if (MyMeasuresService != null)
+            {
+                MyMeasuresService.TimeChanged += new OnChangeTreadmillMeasuresTime(MyMeasuresService_TimeChanged);
+            }
+            if (MyDirectControlService != null)
+            {
+                MyDirectControlService.ActualSpeedChanged += new OnChangeTreadmillDirectControlActualSpeed(MyDirectControlService_ActualSpeedChanged);
+            }
         }
         #endregion
 

@@ -18,9 +18,7 @@ using RalmeTro;
 
 using RalmeTro.Common;
 
-using pelroRix.Tools;
 
-using pelroRix.Utilities;
 
 using CommonClasses;
 
@@ -316,7 +314,7 @@ namespace pelroRix.Buttons
                 try
                 {
                     XDOP.schemas_galdevia_org.service.TreadmillGeneralConfig firmware = (XDOP.schemas_galdevia_org.service.TreadmillGeneralConfig)Service_GeneralConfig;
-                    firmware.GetFirmwareVersion(out FirmwareVersion);
+                    firmware.GetFirmwareVersion(ref FirmwareVersion);
                     if (FirmwareVersion.StartsWith("4.04.1"))
                     {
                         this.BackgroundImage = Resource1.QuickStop_Disabled;

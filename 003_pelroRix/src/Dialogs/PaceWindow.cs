@@ -151,7 +151,7 @@ namespace pelroRix.Dialogs
             else
             {
                 double speed;
-                if (MyControlConfiguration.PaceUnit == ControlConfiguration.PaceUnitEnum.mile)
+                if (MyControlConfiguration.PaceUnit == ControlConfiguration.PaceUnitEnum.minMiles)
                 {
                     // Speed is taken as metres per second: 3 m/s gives 6.711 mph, so 536.4 s per
                     // mile, shown as 00:08:56.
@@ -291,7 +291,7 @@ namespace pelroRix.Dialogs
         private void comboBoxPaceUnit_SelectedIndexChanged(object sender, EventArgs e)
         {
             // Index 0 is km and any other index is mile, matching the item order.
-            MyControlConfiguration.PaceUnit = (this.comboBoxPaceUnit.SelectedIndex == 0) ? ControlConfiguration.PaceUnitEnum.km : ControlConfiguration.PaceUnitEnum.mile;
+            MyControlConfiguration.PaceUnit = (this.comboBoxPaceUnit.SelectedIndex == 0) ? ControlConfiguration.PaceUnitEnum.minKm : ControlConfiguration.PaceUnitEnum.minMiles;
             MyControlConfiguration.save();
 
             if (MyDirectControlService != null)

@@ -13,7 +13,6 @@ using System.Resources;
 
 using pelroRix;
 using XDOP.schemas_galdevia_org.service;
-using XDOP.schemas_galdevia_org.datatypes;
 using XDOP.schemas_galdevia_org.device;
 using CommonClasses;
 using GeneralSources.Logging;

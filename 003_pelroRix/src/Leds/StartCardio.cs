@@ -324,8 +324,8 @@ namespace pelroRix.Leds
 
                 // The byte casts stay in range because the heart-rate fields allow at most 220.
                 MyServiceUserControl.StartHeartRateControl(speed,
-                                                           (byte)nupMinHeartRate.value,
-                                                           (byte)nupMaxHeartRate.value);
+                                                           (byte)nupMaxHeartRate.value,
+                                                           (byte)nupMinHeartRate.value);
                 // The stored person data is read back so that only the age is replaced. Gender,
                 // weight and height are written back unchanged.
                 char gender = ' ';

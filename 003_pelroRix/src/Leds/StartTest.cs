@@ -273,8 +273,10 @@ namespace pelroRix.Leds
             this.nupRampEndSpeed.min = vmin * (this.cbRampEndSpeedUnit.SelectedIndex == 0 ? 3.6 : this.cbRampEndSpeedUnit.SelectedIndex == 1 ? 1 : 2.2369363f);
             this.nupRampEndSpeed.max = vmax * (this.cbRampEndSpeedUnit.SelectedIndex == 0 ? 3.6 : this.cbRampEndSpeedUnit.SelectedIndex == 1 ? 1 : 2.2369363f);
             // stepper limits
-            this.nupStepperSpeedIncrement.min = this.nupStepperStartSpeed.min = vmin * (this.cbStepperStartSpeedUnit.SelectedIndex == 0 ? 3.6 : this.cbStepperStartSpeedUnit.SelectedIndex == 1 ? 1 : 2.2369363f);
-            this.nupStepperStartSpeed.max = this.nupStepperSpeedIncrement.max = vmax * (this.cbStepperStartSpeedUnit.SelectedIndex == 0 ? 3.6 : this.cbStepperStartSpeedUnit.SelectedIndex == 1 ? 1 : 2.2369363f);
+            this.nupStepperStartSpeed.min = vmin * (this.cbStepperStartSpeedUnit.SelectedIndex == 0 ? 3.6 : this.cbStepperStartSpeedUnit.SelectedIndex == 1 ? 1 : 2.2369363f);
+            this.nupStepperSpeedIncrement.min = vmin * (this.cbStepperSpeedIncrementUnit.SelectedIndex == 0 ? 3.6 : this.cbStepperSpeedIncrementUnit.SelectedIndex == 1 ? 1 : 2.2369363f);
+            this.nupStepperStartSpeed.max = vmax * (this.cbStepperStartSpeedUnit.SelectedIndex == 0 ? 3.6 : this.cbStepperStartSpeedUnit.SelectedIndex == 1 ? 1 : 2.2369363f);
+            this.nupStepperSpeedIncrement.max = vmax * (this.cbStepperSpeedIncrementUnit.SelectedIndex == 0 ? 3.6 : this.cbStepperSpeedIncrementUnit.SelectedIndex == 1 ? 1 : 2.2369363f);
             // Acceleration limits come from the drive's byte range pmin..pmax and replace the
             // designer's 1..100.
             this.nupStepperAcceleraion.min = pmin;

@@ -46,7 +46,7 @@ namespace RalmeTro.Common
             LoggerConfig.configLogger(CommonFunctions.LoggerPath);
             // The logger is keyed to the MCU3 user-interface service type, so entries from this
             // class appear under that logger name.
-            logger = Logger.GetLogger(typeof(UserInterface_Service_Simulation_MCU3_V1));
+            logger = GeneralSources.Logging.Logger.GetLogger(typeof(UserInterface_Service_Simulation_MCU3_V1));
 
             #endregion
 
@@ -111,9 +111,9 @@ namespace RalmeTro.Common
         /// Runs when the asynchronous write completes. An error reply is only logged and nothing
         /// reaches the caller.
         /// </summary>
-        private void callbackCom(Common.ARalmeTro_Message response)
+        private void callbackCom(ARalmeTro_Message response)
         {
-            if (response is Common.RalmeTro_ErrorMessage)
+            if (response is RalmeTro_ErrorMessage)
             {
                 logger.Error("Error Failsafe: " + response.ToString());
             }

@@ -1,7 +1,6 @@
 using System;
 using GeneralSources.Logging;
 using log4net;
-using GaldeviaProtocol;
 using CommonClasses;
 using XDOP.schemas_galdevia_org.service;
 using System.Windows.Forms;
@@ -30,7 +29,7 @@ namespace RalmeTro.Common
         public UserControl_Service_Simulation_V1_V2(RalmeTro ralmeTro)
         {
             LoggerConfig.configLogger(CommonFunctions.LoggerPath);
-            logger = Logger.GetLogger(typeof(UserInterface_Service_Simulation_MCU4_V2));
+            logger = GeneralSources.Logging.Logger.GetLogger(typeof(UserInterface_Service_Simulation_MCU4_V2));
             MyRalmeTro = ralmeTro;
 
             // The connection must be open before the version query below, since every message here

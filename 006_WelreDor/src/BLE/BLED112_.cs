@@ -111,7 +111,7 @@ namespace WelreDor.BLE
                 BGAPIMessage message = null;
                 // This event class and command pair is relabelled as a Command, so it goes to the
                 // waiting sender instead of the event queue.
-                message = ((type == BGAPIMessage.MessageType.Event) && ((classID == BGAPIMessage.CommandClassID.System_String) && (commandID == BGAPIMessage.CommandIDs.System_MessageID))) ? new BGAPIMessage(BGAPIMessage.MessageType.Command, (byte)(this.CurrentResponseBytes[0] & 7), this.CurrentResponseBytes[1], (BGAPIMessage.CommandClassID)this.CurrentResponseBytes[2], commandID, this.CurrentResponseBytes.GetRange(4, num).ToArray(), null, false) : new BGAPIMessage(type, (byte)(this.CurrentResponseBytes[0] & 7), this.CurrentResponseBytes[1], (BGAPIMessage.CommandClassID)this.CurrentResponseBytes[2], commandID, this.CurrentResponseBytes.GetRange(4, num).ToArray(), null, false);
+                message = ((type == BGAPIMessage.MessageType.Event) && ((classID == BGAPIMessage.CommandClassID.System) && (commandID == BGAPIMessage.CommandIDs.System_MessageID))) ? new BGAPIMessage(BGAPIMessage.MessageType.Command, (byte)(this.CurrentResponseBytes[0] & 7), this.CurrentResponseBytes[1], (BGAPIMessage.CommandClassID)this.CurrentResponseBytes[2], commandID, this.CurrentResponseBytes.GetRange(4, num).ToArray(), null, false) : new BGAPIMessage(type, (byte)(this.CurrentResponseBytes[0] & 7), this.CurrentResponseBytes[1], (BGAPIMessage.CommandClassID)this.CurrentResponseBytes[2], commandID, this.CurrentResponseBytes.GetRange(4, num).ToArray(), null, false);
                 lock (this.CurrentResponseBytes)
                 {
                     this.CurrentResponseBytes.RemoveRange(0, 4 + num);

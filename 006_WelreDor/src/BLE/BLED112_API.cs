@@ -918,7 +918,7 @@ namespace WelreDor.BLE
                                                                              HeartRateSender.ConnectionStateEnum.Disconnected, -1,
                                                                                (sbyte)message.Payload[0], address, message.Payload[8]));
                                                         // check if this is the selected HR and connect
-                                                        if (CommonClasses.Configuration.getInstance().CurrentHR_Selection == CommonClasses.Configuration.HR_Selection.ble)
+                                                        if (CommonClasses.Configuration.getInstance().CurrentHR_Selection == CommonClasses.Configuration.HR_Selection.HR_FixedID)
                                                             if (CommonClasses.Configuration.getInstance().HR_CurrentID.Contains(MyDevicesInRange[addressString].DisplayName))
                                                             {
                                                                 // SetSource runs on its own thread so this handler
@@ -956,7 +956,7 @@ namespace WelreDor.BLE
                                                             // contains it. This is how a strap that dropped its
                                                             // link is picked up again from its next named
                                                             // advertising packet.
-                                                            if ((CommonClasses.Configuration.getInstance().CurrentHR_Selection == CommonClasses.Configuration.HR_Selection.ble
+                                                            if ((CommonClasses.Configuration.getInstance().CurrentHR_Selection == CommonClasses.Configuration.HR_Selection.HR_FixedID
                                                                 && CommonClasses.Configuration.getInstance().HR_CurrentID.Contains(MyDevicesInRange[addressString].DisplayName))
                                                                 || ((MyCurrentSource != null) && (MyCurrentSource.DisplayName.Contains(MyDevicesInRange[addressString].DisplayName))))
                                                             {

@@ -12,7 +12,7 @@ using pelroRix;
 
 namespace WelreDor.GUiMCU2
 {
-	public partial class PanelMCU2 : CoscomPanel
+	public partial class PanelMCU2 : GaldeviaPanel
 	{
 		//Container
 		private System.ComponentModel.IContainer components;

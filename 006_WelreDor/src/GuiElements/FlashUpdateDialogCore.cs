@@ -97,7 +97,7 @@ namespace WelreDor.GuiElements
 
             if (filesInFile != 1)
             {
-                errorDescription = m_ResourceManager.GetString("MissingFile");
+                errorDescription = m_ResourceManager.GetString("FileMissing");
                 return false; // only one flashfile is allowed
             }
 

@@ -101,15 +101,15 @@ namespace WelreDor.GuiElements
             // selection unchanged.
             if (updateReason.Equals(MyDk.StartUpAction))
             {
-                if (MyDk.StartUpAction == Configuration.eStartUpAction.lastport)
+                if (MyDk.StartUpAction == Configuration.eStartUpAction.LastConnection)
                 {
                     rbLastConnection.Checked = true;
                 }
-                else if (MyDk.StartUpAction == Configuration.eStartUpAction.file)
+                else if (MyDk.StartUpAction == Configuration.eStartUpAction.ConnectionFile)
                 {
                     rbFile.Checked = true;
                 }
-                else if (MyDk.StartUpAction == Configuration.eStartUpAction.automatic)
+                else if (MyDk.StartUpAction == Configuration.eStartUpAction.AutoSearch)
                 {
                     rbAutomaticSearch.Checked = true;
                 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using XDOP;
-using XDOP.Com;
 using XDOP.schemas_galdevia_org.service;
 using GeneralSources.Observer.Complex;
 using CommonClasses;

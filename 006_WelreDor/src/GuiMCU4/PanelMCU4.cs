@@ -6,7 +6,7 @@ using System.Drawing;
 using log4net;
 namespace WelreDor.GuiMCU4
 {
-	public partial class PanelMCU4 : pelroRix.CoscomPanel
+	public partial class PanelMCU4 : pelroRix.GaldeviaPanel
 	{
 		#region Members
 		CommonClasses.Configuration MyConfiguration;

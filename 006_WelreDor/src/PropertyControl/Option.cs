@@ -316,7 +316,7 @@ namespace WelreDor.PropertyControl
             {
                 PreferedDimensionUnit = "km/h";
             }
-            else if (Dimension.DimensionType == Dimension.Dimensions.distance)
+            else if (Dimension.DimensionType == Dimension.Dimensions.length)
             {
                 PreferedDimensionUnit = "km";
             }
@@ -359,7 +359,7 @@ namespace WelreDor.PropertyControl
             {
                 PreferedDimensionUnit = "km/h";
             }
-            else if (Dimension.DimensionType == Dimension.Dimensions.distance)
+            else if (Dimension.DimensionType == Dimension.Dimensions.length)
             {
                 PreferedDimensionUnit = "km";
             }

@@ -328,7 +328,7 @@ namespace WelreDor.GuiElements.HeartRateSelection
                     string currentHRID = CommonClasses.Configuration.getInstance().HR_CurrentID;
                     // The row is checked only in digital mode, with a non-empty configured ID that
                     // appears in the sender's name; otherwise it is unchecked.
-                    if (((CommonClasses.Configuration.getInstance().CurrentHR_Selection == CommonClasses.Configuration.HR_Selection.DIGITAL) && (currentHRID != "")) && this.MySender.DisplayName.Contains(currentHRID))
+                    if (((CommonClasses.Configuration.getInstance().CurrentHR_Selection == CommonClasses.Configuration.HR_Selection.HR_FixedID) && (currentHRID != "")) && this.MySender.DisplayName.Contains(currentHRID))
                     {
                         this.lvItem.Checked = true;
                     }

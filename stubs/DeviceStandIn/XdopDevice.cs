@@ -167,10 +167,10 @@ namespace DeviceStandIn
                     return a;
                 case "Terminal.KeyUp": State["Terminal.KeyState"] = "00"; return a;
                 case "Terminal.Beep": State["Terminal.BuzzerTime"] = a[0]; return a;
-                case "UserControl.StartManual": Start(1, MinSpeed); return a;
-                case "UserControl.StartProfile": Kept["UserControl.Profile"] = a; Start(2, MinSpeed); return a;
-                case "UserControl.StartHeartRateControl": Kept["UserControl.Hrc"] = a; Start(3, MinSpeed); return a;
-                case "UserControl.Cooldown": Start(5, double.Parse(a[0], Inv)); State["DirectControl.FinalGrade"] = a[1]; return a;
+                case "UserControl.StartManual": Start(2, MinSpeed); return a;
+                case "UserControl.StartProfile": Kept["UserControl.Profile"] = a; Start(3, MinSpeed); return a;
+                case "UserControl.StartHeartRateControl": Kept["UserControl.Hrc"] = a; Start(4, MinSpeed); return a;
+                case "UserControl.Cooldown": Start(2, double.Parse(a[0], Inv)); State["DirectControl.FinalGrade"] = a[1]; return a;
                 case "UserControl.Stop": Stop(false); return a;
                 case "UserControl.QuickStop": Stop(true); return a;
                 case "UserControl.Pause": State["UserControl.ControlStatus"] = "2"; Put("DirectControl.FinalSpeed", 0); return a;
@@ -188,7 +188,7 @@ namespace DeviceStandIn
                 case "UserControl.ShowNextStep": Kept["UserControl.NextStepStatus"] = a; State["UserControl.NextStepCountdown"] = a[3]; return a;
                 case "UserControl.GetProfListEntry": return new[] { a[0], (int.Parse(a[0]) + 1).ToString(), "0", "True" };
                 case "UserControl.GetTestListEntry": return new[] { a[0], Tests[int.Parse(a[0])], TestNumbers[int.Parse(a[0])].ToString(), "0", "True" };
-                case "UserControl.StartTestProfile": Kept["UserControl.Test"] = new[] { "Profile " + a[0], a[0], "0" }; Start(4, MinSpeed); return a;
+                case "UserControl.StartTestProfile": Kept["UserControl.Test"] = new[] { "Profile " + a[0], a[0], "0" }; Start(5, MinSpeed); return a;
                 case "UserControl.GetProfileStatus":
                     string[] profile = Kept.ContainsKey("UserControl.Profile") ? Kept["UserControl.Profile"] : a;
                     return new[] { profile[0], State["UserControl.Step"], State["DirectControl.FinalSpeed"], State["DirectControl.FinalGrade"], "0", "0", Get("UserControl.ProfileStepInterval", a.Skip(6).ToArray())[0] };
@@ -237,7 +237,7 @@ namespace DeviceStandIn
             {
                 int index = Array.IndexOf(Tests, name.Substring(9));
                 Kept["UserControl.Test"] = new[] { Tests[index], TestNumbers[index].ToString(), "0" };
-                Start(4, MinSpeed);
+                Start(5, MinSpeed);
                 return a;
             }
             if (name.StartsWith("Get"))
@@ -253,29 +253,31 @@ namespace DeviceStandIn
             return a.Length == 0 ? kept : kept.Take(a.Length).ToArray();
         }
 
+        /// <summary>Modes: 0 idle, 1 emergency stop, 2 manual, 3 profile, 4 heart rate control, 5 test; each lights its mode LED.</summary>
         void Start(int mode, double speed)
         {
             Put("UserControl.Mode", mode);
             State["UserControl.ControlStatus"] = "1";
             State["UserControl.Step"] = "1";
-            Kept["Terminal.ModeLED"] = new[] { mode.ToString(), "False" };
+            Kept["Terminal.ModeLED"] = new[] { (mode - 1).ToString(), "False" };
             Put("DirectControl.FinalSpeed", Math.Max(speed, MinSpeed));
         }
 
         void Stop(bool quick)
         {
-            State["UserControl.Mode"] = State["UserControl.ControlStatus"] = State["UserControl.Step"] = "0";
+            State["UserControl.ControlStatus"] = State["UserControl.Step"] = "0";
+            State["UserControl.Mode"] = quick ? "1" : "0";
             Kept["Terminal.ModeLED"] = new[] { "0", "False" };
             Put("DirectControl.FinalSpeed", 0);
             if (quick) Put("DirectControl.ActualSpeed", 0);
         }
 
-        /// <summary>The panel's keys: S stops, E starts manual when idle, + - speed, U D grade.</summary>
+        /// <summary>The panel's keys: S stops (also from an emergency stop), E starts manual when idle, + - speed, U D grade.</summary>
         void Key(char key)
         {
             double speed = Number("DirectControl.FinalSpeed"), grade = Number("DirectControl.FinalGrade");
             if (key == 'S') Stop(false);
-            else if (key == 'E' && State["UserControl.Mode"] == "0") Start(1, MinSpeed);
+            else if (key == 'E' && State["UserControl.Mode"] == "0") Start(2, MinSpeed);
             else if (key == '+' || key == '-')
                 Put("DirectControl.FinalSpeed", Math.Max(0, Math.Min(MaxSpeed, speed + (key == '+' ? 0.1 : -0.1))));
             else if (key == 'U' || key == 'D')
@@ -337,24 +339,32 @@ namespace DeviceStandIn
             }
         }
 
+        /// <summary>A display: four characters, then three hex digits: blinking digits, the points lit (1 after the
+        /// first digit, 2 middle, 4 after the third, 8 colon), the points blinking.</summary>
+        static string Digits(string digits, int points)
+        {
+            digits = digits.PadLeft(4);
+            return digits.Substring(digits.Length - 4) + "0" + points.ToString("X") + "0";
+        }
+
         /// <summary>The panel shows speed, grade, time / distance, energy, heart rate; its LEDs the mode and units.</summary>
         void Show()
         {
             int time = (int)Number("Measures.Time");
-            State["Terminal.ULDisplay"] = Number("DirectControl.ActualSpeed").ToString("0.0", Inv);
-            State["Terminal.UMDisplay"] = Number("DirectControl.ActualGrade").ToString("0.0", Inv);
-            State["Terminal.URDisplay"] = (time / 60) + ":" + (time % 60).ToString("00");
-            State["Terminal.LLDisplay"] = Number("Measures.Distance").ToString("0.00", Inv);
-            State["Terminal.LMDisplay"] = Number("Measures.Energy").ToString("0", Inv);
-            State["Terminal.LRDisplay"] = State["Measures.HeartRate"];
-            // LED groups, two to a byte (even group: high nibble): 0 mode, 2 speed unit, 3 distance unit, 4 grade unit.
+            State["Terminal.ULDisplay"] = Digits(Math.Round(Number("DirectControl.ActualSpeed") * 10).ToString("00"), 4);
+            State["Terminal.UMDisplay"] = Digits(Math.Round(Number("DirectControl.ActualGrade") * 10).ToString("00"), 4);
+            State["Terminal.URDisplay"] = Digits(time / 60 + (time % 60).ToString("00"), 8);
+            State["Terminal.LLDisplay"] = Digits(Math.Floor(Number("Measures.Distance") * 100).ToString("000"), 2);
+            State["Terminal.LMDisplay"] = Digits(Math.Floor(Number("Measures.Energy")).ToString(), 0);
+            State["Terminal.LRDisplay"] = Digits(State["Measures.HeartRate"], 0);
+            // LED groups 0-8, two to a byte (even group: high nibble): 0 mode, 2 speed unit, 3 distance unit, 4 grade unit.
             int mode = int.Parse(Kept["Terminal.ModeLED"][0]);
             bool blink = Kept["Terminal.ModeLED"][1] == "True";
             int[] leds = { mode == 0 ? 0 : 6 - mode + (blink ? 10 : 0), 0,
                 new[] { 3, 2, 1, 4 }[int.Parse(Kept["Terminal.SpeedUnit"][0]) % 4],
                 new[] { 4, 3, 5 }[int.Parse(Kept["Terminal.DistanceUnit"][0]) % 3],
-                new[] { 5, 4 }[int.Parse(Kept["Terminal.GradeUnit"][0]) % 2], 0, 0, 0 };
-            State["Terminal.LEDGroups"] = string.Concat(Enumerable.Range(0, 4).Select(i => (leds[2 * i] * 16 + leds[2 * i + 1]).ToString("X2")));
+                new[] { 5, 4 }[int.Parse(Kept["Terminal.GradeUnit"][0]) % 2], 0, 0, 0, 0, 0 };
+            State["Terminal.LEDGroups"] = string.Concat(Enumerable.Range(0, 5).Select(i => (leds[2 * i] * 16 + leds[2 * i + 1]).ToString("X2")));
             State["Terminal.BlinkState"] = (blink && Ticks / 5 % 2 == 0).ToString();
         }
     }

@@ -1,5 +1,5 @@
 // Stands in for the outside program WhoUses.exe: given a serial device's name (the last part of its
-// SERIALCOMM value name, e.g. "pts5" for /dev/pts/5), prints "<name>:<hex process id>" of a process
+// SERIALCOMM value name: a device path such as /dev/pts/5, or a name under /dev), prints "<name>:<hex process id>" of a process
 // that holds it open, found from /proc, or "<name>:none". The process that made a pseudo terminal
 // pair (it holds /dev/ptmx) is the line itself, not a user of the port.
 using System;
@@ -20,7 +20,7 @@ class WhoUses
     static int Main(string[] args)
     {
         string name = args.Length > 0 ? args[0] : "";
-        string device = name.StartsWith("pts") ? "/dev/pts/" + name.Substring(3) : "/dev/" + name;
+        string device = name.StartsWith("/") ? name : "/dev/" + name;
         int self = System.Diagnostics.Process.GetCurrentProcess().Id;
         foreach (string proc in Directory.GetDirectories("/proc"))
         {

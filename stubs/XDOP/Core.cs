@@ -49,16 +49,17 @@ namespace XDOP
         public DateTime LastMessageSent { get; set; }
     }
 
-    /// <summary>Times (ms) of the wire: an answer to a call, to the question which device is there, to loading.</summary>
+    /// <summary>Times (ms) the wire waits for an answer: to a call, to the question which device is there, to loading a
+    /// service (the other values are not used by this replacement).</summary>
     public class ProtocolParameter
     {
-        public readonly bool CheckAnswers, LogMessages;
-        public readonly int CallTimeout, FindTimeout, LoadTimeout, Retries, Delay;
+        public readonly int CallTimeout, FindTimeout, LoadTimeout;
 
-        public ProtocolParameter(bool checkAnswers, bool logMessages, int callTimeout, int findTimeout, int loadTimeout, int retries, int delay)
+        public ProtocolParameter(bool flag1, bool flag2, int callTimeout, int findTimeout, int loadTimeout, int value1, int value2)
         {
-            CheckAnswers = checkAnswers; LogMessages = logMessages;
-            CallTimeout = callTimeout; FindTimeout = findTimeout; LoadTimeout = loadTimeout; Retries = retries; Delay = delay;
+            CallTimeout = callTimeout;
+            FindTimeout = findTimeout;
+            LoadTimeout = loadTimeout;
         }
     }
 

@@ -1,10 +1,11 @@
 #!/usr/bin/env bash
 # Starts the program (006 WelreDor) under Mono with device stand-ins (kinds v1, v2, mcu4, mcu5, ladder), each on a
-# pseudo-terminal pair whose program end is /tmp/welredor/<kind>, listed as a serial port in Mono's registry.
+# pseudo-terminal pair whose program end is $WELREDOR_RUN/<kind> (default /tmp/welredor), listed as a serial port
+# in Mono's registry. The program's data folder is $WELREDOR_RUN/data.
 # usage: stubs/start.sh [kind ...] [-- program arguments]; needs a display (DISPLAY set, or run under xvfb-run -a).
 set -euo pipefail
 root=$(cd "$(dirname "$0")/.." && pwd)
-run=/tmp/welredor
+run=${WELREDOR_RUN:-/tmp/welredor}
 out="$root/006_WelreDor/bin/Debug/net48"
 kinds=()
 while [ $# -gt 0 ] && [ "$1" != "--" ]; do kinds+=("$1"); shift; done
@@ -23,6 +24,6 @@ for kind in "${kinds[@]}"; do
   echo "$kind stand-in: port $run/$kind"
 done
 # the program's settings live in the data folder named in its Settings/Configuration.xml
-[ -f "$out/Settings/Configuration.xml" ] || printf '<Root><DataFolder>%s</DataFolder></Root>\n' "$run/data" > "$out/Settings/Configuration.xml"
+printf '<Root><DataFolder>%s</DataFolder></Root>\n' "$run/data" > "$out/Settings/Configuration.xml"
 cd "$out"
 mono WelreDor.exe "$@"

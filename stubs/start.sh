@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Starts the program (006 WelreDor) under Mono with device stand-ins (kinds v1, v2, mcu4, mcu5, ladder), each on a
+# Starts the program (006 WelreDor) under Mono with device stand-ins (kinds v1, v2, mcu4, mcu5, ladder, bled112), each on a
 # pseudo-terminal pair whose program end is $WELREDOR_RUN/<kind> (default /tmp/welredor), listed as a serial port
 # in Mono's registry. The program's data folder is $WELREDOR_RUN/data.
 # usage: stubs/start.sh [kind ...] [-- program arguments]; needs a display (DISPLAY set, or run under xvfb-run -a).
@@ -15,11 +15,27 @@ dotnet build "$root/stubs/DeviceStandIn/DeviceStandIn.csproj" -nologo -v q >/dev
 mkdir -p "$run/data"
 gcc -shared -fPIC -O2 -o "$run/ptyshim.so" "$root/stubs/ptyshim/ptyshim.c" -ldl
 export LD_PRELOAD="$run/ptyshim.so" MONO_IOMAP=all
-trap 'kill $(jobs -p) 2>/dev/null || true' EXIT
+usb='SYSTEM\CurrentControlSet\Enum\USB\VID_2458&PID_0001' links=()
+cleanup() {
+  kill $(jobs -p) 2>/dev/null || true
+  for link in "${links[@]}"; do
+    rm -f "$link"
+    csharp -e "Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@\"$usb\\${link#/dev/ttyACM}\", false);"
+  done
+}
+trap cleanup EXIT
 for kind in "${kinds[@]}"; do
   socat pty,raw,echo=0,link="$run/$kind-board" pty,raw,echo=0,link="$run/$kind" &
   sleep 1
-  csharp -e "Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@\"HARDWARE\\DEVICEMAP\\SERIALCOMM\").SetValue(\"$(readlink "$run/$kind")\", \"$run/$kind\");"
+  if [ "$kind" = bled112 ]; then
+    # the dongle as BLED112_API finds it: a serial device node (/dev/ttyACM<n>, a link to the pty), named as PortName
+    # of a USB device VID_2458&PID_0001
+    n=0; while [ -e /dev/ttyACM$n ] || [ -L /dev/ttyACM$n ]; do n=$((n + 1)); done
+    ln -s "$(readlink "$run/$kind")" /dev/ttyACM$n && links+=(/dev/ttyACM$n)
+    csharp -e "Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@\"$usb\\$n\\Device Parameters\").SetValue(\"PortName\", \"/dev/ttyACM$n\");"
+  else
+    csharp -e "Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@\"HARDWARE\\DEVICEMAP\\SERIALCOMM\").SetValue(\"$(readlink "$run/$kind")\", \"$run/$kind\");"
+  fi
   sleep infinity | mono "$root/stubs/DeviceStandIn/bin/Debug/net48/DeviceStandIn.exe" "$kind" "$run/$kind-board" &
   echo "$kind stand-in: port $run/$kind"
 done

@@ -1606,6 +1606,7 @@ namespace WelreDor
         StreamWriter file = new StreamWriter(MyConnection.FileName, false, Encoding.Unicode);
         file.Write(MyConnection.WriteConnectionToString());
         file.Close();
+        MyConfiguration.save(); // the recent files list leaves out files that did not exist yet
       }
       catch (Exception ex)
       {
@@ -1641,7 +1642,7 @@ namespace WelreDor
         //write file
         try
         {
-          MyConnection.FileName = Path.Combine(lastConnectionsFolder, "autosave_" + counterAutoSaveFiles.ToString() + "_" + MyConnection.Port + ".ccc");
+          MyConnection.FileName = Path.Combine(lastConnectionsFolder, "autosave_" + counterAutoSaveFiles.ToString() + "_" + Path.GetFileName(MyConnection.Port) + ".ccc"); // a port may be a path
           StreamWriter file = new StreamWriter(MyConnection.FileName, false, Encoding.Unicode);
           file.Write(MyConnection.WriteConnectionToString());
           file.Close();

@@ -2624,16 +2624,16 @@ namespace WelreDor
 
         private void openLogFileDirectoryToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            if (!Directory.Exists(Path.Combine(MyDk.MyConfiguration.DataFolder, @"XDOP\LOG")))
+            if (!Directory.Exists(Path.Combine(MyDk.MyConfiguration.DataFolder, @"XDOP\Log")))
             {
-                MyMessageBox.Show(this.m_ResourceManager.GetString("LogFolderNotFound"), this.m_ResourceManager.GetString("Information"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+                MyMessageBox.Show(String.Format(this.m_ResourceManager.GetString("LogFolderNotFound"), Path.Combine(MyDk.MyConfiguration.DataFolder, @"XDOP\Log")), this.m_ResourceManager.GetString("Information"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
                 return;
             }
 
             try
             {                
               
-                ProcessStartInfo anotherinfo = new ProcessStartInfo("explorer", Path.Combine(MyDk.MyConfiguration.DataFolder, @"XDOP\LOG"));
+                ProcessStartInfo anotherinfo = new ProcessStartInfo("explorer", Path.Combine(MyDk.MyConfiguration.DataFolder, @"XDOP\Log"));
                 Process proc = new Process();
                 proc.StartInfo = anotherinfo ;
                 proc.Start();

@@ -26,6 +26,7 @@ namespace DeviceStandIn
                 case "mcu4": case "mcu5": case "ladder":
                     XdopDevice.Run(args[0], args[1]);
                     return 0;
+                case "bled112": Bled112Dongle.Run(args[1]); return 0;
                 default:
                     Console.Error.WriteLine("unknown kind: " + args[0]);
                     return 2;

@@ -216,10 +216,10 @@ namespace DeviceStandIn
         }
 
         /// <summary>One hex digit per LED group, the lit LED's index (+10 blinking): manual mode (blinking
-        /// while the belt stands), km/h, km, percent.</summary>
+        /// while the belt stands), m/s (the unit the board keeps and shows), km, percent.</summary>
         private string Leds()
         {
-            return (Speed > 0 ? "5" : "F") + "0345" + "0000";
+            return (Speed > 0 ? "5" : "F") + "0245" + "0000";
         }
     }
 }

@@ -54,10 +54,23 @@ namespace DeviceStandIn
             {
                 Console.WriteLine("listening on " + port);
                 new Thread(device.Run) { IsBackground = true }.Start();
+                new Thread(device.ReadCommands) { IsBackground = true }.Start();
                 for (string line; (line = input.ReadLine()) != null; )
                     if (line.Trim().Length > 0)
                         lock (device) device.Request(line.Trim().Split(' ').Select(Uri.UnescapeDataString).ToArray());
             }
+        }
+
+        /// <summary>Commands on standard input: "pages" answers the numbers of the flash pages the last update took over, in order;
+        /// "lockmask &lt;hex&gt;" sets the lock mask (the modes the device's lock refuses) and answers "done".</summary>
+        void ReadCommands()
+        {
+            for (string line; (line = Console.In.ReadLine()) != null; )
+                lock (this)
+                {
+                    if (line.StartsWith("lockmask ")) Kept["GeneralConfig.LockMask"] = new[] { line.Substring(9).Trim() };
+                    Console.WriteLine(line.Trim() == "pages" ? "pages " + string.Join(" ", Get("MCU5FlashUpdate.Flashed", new string[0])) : line.StartsWith("lockmask ") ? "done" : "unknown " + line);
+                }
         }
 
         XdopDevice(string kind)
@@ -91,6 +104,9 @@ namespace DeviceStandIn
             Kept["UserControl.ProfListSize"] = new[] { "3" };
             Kept["UserControl.TestListSize"] = new[] { Tests.Length.ToString() };
             Kept["Options.Version"] = new[] { "1.0" };
+            // The options of html\MCU4-5 Options Map.xml by level and number: value, min, max (device units).
+            foreach (string option in "U1 0 0 1,U2 250 5 250,U3 1 0 1,U4 150 0 250,A1 0 0 1,A2 250 5 400,A3 1 0 1,A4 1234 0 65535".Split(','))
+                Kept["Options." + option.Substring(0, 2)] = option.Substring(3).Split(' ');
             Kept["Terminal.ModeLED"] = new[] { "0", "False" };
             Kept["Terminal.SpeedUnit"] = Kept["Terminal.GradeUnit"] = Kept["Terminal.DistanceUnit"] = new[] { "0" };
             Show();
@@ -162,7 +178,7 @@ namespace DeviceStandIn
                 case "DirectControl.GetDriveStatus": return new[] { "DriveStatus", "ActualSpeed", "FinalSpeed", "Acceleration" }.Select(n => State["DirectControl." + n]).ToArray();
                 case "DirectControl.GetElevatorStatus": return new[] { "ElevatorStatus", "ActualGrade", "FinalGrade" }.Select(n => State["DirectControl." + n]).ToArray();
                 case "Terminal.KeyDown":
-                    State["Terminal.KeyState"] = (1 << Math.Max(0, "SE+-UD".IndexOf(a[0]))).ToString("X2");
+                    State["Terminal.KeyState"] = (1 << Math.Max(0, "SEUD+-".IndexOf(a[0]))).ToString("X2");
                     Key(a[0][0]);
                     return a;
                 case "Terminal.KeyUp": State["Terminal.KeyState"] = "00"; return a;
@@ -174,8 +190,12 @@ namespace DeviceStandIn
                 case "UserControl.Stop": Stop(false); return a;
                 case "UserControl.QuickStop": Stop(true); return a;
                 case "UserControl.Pause": State["UserControl.ControlStatus"] = "2"; Put("DirectControl.FinalSpeed", 0); return a;
-                case "UserControl.IncSpeed": Key('+'); return a;
-                case "UserControl.DecSpeed": Key('-'); return a;
+                // The belt runs up (to the top speed) or down (to a stop) with the acceleration of the index, until HoldSpeed.
+                case "UserControl.IncSpeed":
+                case "UserControl.DecSpeed":
+                    Put("DirectControl.FinalSpeed", name == "IncSpeed" ? MaxSpeed : 0);
+                    Put("DirectControl.Acceleration", 0.2 * int.Parse(a[0]));
+                    return a;
                 case "UserControl.IncGrade": Key('U'); return a;
                 case "UserControl.DecGrade": Key('D'); return a;
                 case "UserControl.HoldSpeed": State["DirectControl.FinalSpeed"] = State["DirectControl.ActualSpeed"]; return a;
@@ -215,13 +235,20 @@ namespace DeviceStandIn
                     if (int.Parse(a[2]) < int.Parse(range[1]) || int.Parse(a[2]) > int.Parse(range[2])) throw new DeviceError(127, "value out of range");
                     Kept["Options." + a[0] + a[1]] = new[] { a[2], range[1], range[2] };
                     return a;
-                case "Options.GetListSize": return new[] { a[0], a[1], "0" };
+                // List 0 of a level: its option numbers, as entries 1 to size - 1; the options have no other lists.
+                case "Options.GetListSize": return new[] { a[0], a[1], (a[1] == "0" ? OptionNumbers(a[0]).Length + 1 : 0).ToString() };
+                case "Options.GetListEntry": return new[] { a[0], a[1], a[2], OptionNumbers(a[0])[int.Parse(a[2]) - 1] };
                 case "MCU5FlashUpdate.ShowUpdateScreen":
                     if (State["UserControl.Mode"] != "0") throw new DeviceError(800, "switch to idle mode first");
                     Kept["MCU5FlashUpdate.Pages"] = new string[0];
+                    Kept.Remove("MCU5FlashUpdate.ImageVersion");
                     return a;
                 case "MCU5FlashUpdate.WriteBuffer":
+                    // A page is 128 bytes and their sum (modulo 256); a page whose sum does not match is refused (commError 1).
+                    byte[] page = Enumerable.Range(0, a[1].Length / 2).Select(i => Convert.ToByte(a[1].Substring(2 * i, 2), 16)).ToArray();
+                    if (page.Length != 129 || (byte)page.Take(128).Sum(b => b) != page[128]) return new[] { a[0], a[1], a[2], a[3], "1" };
                     Kept["MCU5FlashUpdate.Pages"] = Get("MCU5FlashUpdate.Pages", new string[0]).Concat(new[] { a[0] }).ToArray();
+                    if (!Kept.ContainsKey("MCU5FlashUpdate.ImageVersion")) Kept["MCU5FlashUpdate.ImageVersion"] = new[] { new string(page.Take(128).TakeWhile(b => b != 0xFF).Select(b => (char)b).ToArray()) };
                     return new[] { a[0], a[1], a[2], a[3], "0" };
                 case "MCU5FlashUpdate.StartUpdate": State["MCU5FlashUpdate.UpdatePageCountdown"] = Get("MCU5FlashUpdate.Pages", new string[0]).Length.ToString(); return a;
                 case "MCU5FlashUpdate.SoftReset": Stop(true); return a;
@@ -243,6 +270,12 @@ namespace DeviceStandIn
             if (name.StartsWith("Get"))
                 return Get(service + "." + name.Substring(3), a);
             throw new DeviceError(401, "no member " + name);
+        }
+
+        /// <summary>The numbers of a level's options ("U" or "A"), in order.</summary>
+        string[] OptionNumbers(string level)
+        {
+            return Kept.Keys.Where(k => k.StartsWith("Options." + level)).Select(k => k.Substring(9)).OrderBy(int.Parse).ToArray();
         }
 
         /// <summary>The values kept for a Get call (as many as it has arguments), else the arguments as they came.</summary>
@@ -301,8 +334,10 @@ namespace DeviceStandIn
                     double timeout = double.Parse(Kept["GeneralConfig.FailSafeTimeout"][0], Inv) / 10;
                     if (timeout > 0 && Number("DirectControl.ActualSpeed") > 0 && (DateTime.Now - LastRequest).TotalSeconds > timeout)
                     {
+                        // a lapsed failsafe stops the belt and is off until it is set again
                         Stop(true);
                         State["GeneralConfig.Error"] = "1";
+                        Kept["GeneralConfig.FailSafeTimeout"] = new[] { "0" };
                     }
                     double speed = Approach(Number("DirectControl.ActualSpeed"), Number("DirectControl.FinalSpeed"), Number("DirectControl.Acceleration") * Tick);
                     double grade = Approach(Number("DirectControl.ActualGrade"), Number("DirectControl.FinalGrade"), Tick);
@@ -312,18 +347,25 @@ namespace DeviceStandIn
                     State["DirectControl.ElevatorStatus"] = grade != Number("DirectControl.FinalGrade") ? "2" : "0";
                     if (speed > 0)
                     {
+                        // Speeds in m/s and distances in m, as the program sends and reads them.
                         // Walking energy cost: oxygen 0.1 ml/kg/min per m/min, 1.8 per m/min climbed, 3.5 at rest.
-                        double metersPerMinute = speed * 1000 / 60, weight = double.Parse(Kept["UserControl.PersonData"][2], Inv);
+                        double metersPerMinute = speed * 60, weight = double.Parse(Kept["UserControl.PersonData"][2], Inv);
                         double met = (0.1 * metersPerMinute + 1.8 * metersPerMinute * grade / 100 + 3.5) / 3.5;
                         Seconds += Tick;
                         Put("Measures.Time", Math.Floor(Seconds));
-                        Put("Measures.Distance", Number("Measures.Distance") + speed * Tick / 3600);
+                        Put("Measures.Distance", Number("Measures.Distance") + speed * Tick);
                         Put("Measures.MET", met);
                         Put("Measures.Energy", Number("Measures.Energy") + met * weight * Tick / 3600);
-                        Put("Measures.Power", weight * 9.81 * speed / 3.6 * grade / 100);
+                        Put("Measures.Power", weight * 9.81 * speed * grade / 100);
                     }
                     double countdown = Number("MCU5FlashUpdate.UpdatePageCountdown");
                     if (countdown > 0) Put("MCU5FlashUpdate.UpdatePageCountdown", countdown - 1);
+                    // All pages taken over: the new image runs; its first page begins with its version text (up to the first 0xFF).
+                    if (countdown == 1)
+                    {
+                        Kept["MCU5FlashUpdate.Flashed"] = Kept["MCU5FlashUpdate.Pages"];
+                        Kept["GeneralConfig.FirmwareVersion"] = Kept["MCU5FlashUpdate.FirmwareVersion"] = Kept["MCU5FlashUpdate.ImageVersion"];
+                    }
                     Show();
                     foreach (KeyValuePair<string, string> value in State.ToList())
                     {
@@ -351,10 +393,10 @@ namespace DeviceStandIn
         void Show()
         {
             int time = (int)Number("Measures.Time");
-            State["Terminal.ULDisplay"] = Digits(Math.Round(Number("DirectControl.ActualSpeed") * 10).ToString("00"), 4);
+            State["Terminal.ULDisplay"] = Digits(Math.Round(Number("DirectControl.ActualSpeed") * 36).ToString("00"), 4);
             State["Terminal.UMDisplay"] = Digits(Math.Round(Number("DirectControl.ActualGrade") * 10).ToString("00"), 4);
             State["Terminal.URDisplay"] = Digits(time / 60 + (time % 60).ToString("00"), 8);
-            State["Terminal.LLDisplay"] = Digits(Math.Floor(Number("Measures.Distance") * 100).ToString("000"), 2);
+            State["Terminal.LLDisplay"] = Digits(Math.Floor(Number("Measures.Distance") / 10).ToString("000"), 2);
             State["Terminal.LMDisplay"] = Digits(Math.Floor(Number("Measures.Energy")).ToString(), 0);
             State["Terminal.LRDisplay"] = Digits(State["Measures.HeartRate"], 0);
             // LED groups 0-8, two to a byte (even group: high nibble): 0 mode, 2 speed unit, 3 distance unit, 4 grade unit.

@@ -576,10 +576,11 @@ namespace pelroRix.Buttons
                 else
                     MyCurrentProfilTimeRemainingDialog.Show();
             }
-            // This runs outside lockA, because ShowDialog blocks until the dialog closes and
-            // holding the lock would stall every other user of lockA.
+            // This runs outside lockA, because the message loop runs until the dialog closes and
+            // holding the lock would stall every other user of lockA. Application.Run, not
+            // ShowDialog: under Mono a modal loop disables the program's other windows too.
             MyCurrentProfilTimeRemainingDialog.Visible = false;
-            MyCurrentProfilTimeRemainingDialog.ShowDialog();
+            Application.Run(MyCurrentProfilTimeRemainingDialog);
         }
         #endregion
 

@@ -224,7 +224,7 @@ namespace pelroRix.Leds
                     VoidDelegate mydel = new VoidDelegate(SetInitDone);
                     this.Invoke(mydel);
                 }
-                else this.lbPleaseWait.Visible = false;
+                else SetInitDone();
             }
         }
 

@@ -307,6 +307,7 @@ namespace WelreDor.BLE
 
                 RegistryKey OurKey = Registry.LocalMachine;
                 OurKey = OurKey.OpenSubKey("SYSTEM\\CurrentControlSet\\Enum");
+                if (OurKey == null) return null; // no device registered (Mono): look again later
                 foreach (string subkeyname in OurKey.GetSubKeyNames())
                 {
                     RegistryKey subkeytemp = OurKey.OpenSubKey(subkeyname);
@@ -369,7 +370,7 @@ namespace WelreDor.BLE
         public bool SetScanParameter()
         {
             BGAPIMessage answer = MyTransport.SendAndReceiveCommand(BGAPIMessage.CreateSetScanParameters(200, 200, true));
-            if (answer == null || answer.Payload.Length < 1)
+            if (answer == null || answer.Payload.Length < 2)
                 return false;
             if (answer.Payload[0] != 0)
                 return false;
@@ -1040,11 +1041,11 @@ namespace WelreDor.BLE
                         // recognises this connect as requested and starts service discovery.
                         sender.ConnectionState = HeartRateSender.ConnectionStateEnum.Pending;
                         BGAPIMessage answer = MyTransport.SendAndReceiveCommand(BGAPIMessage.CreateConnect(sender.AddressBytes, sender.AddressType));
-                        if (answer == null || answer.Payload.Length < 2)
+                        if (answer == null || answer.Payload.Length < 3)
+                            sender.ConnectionState = HeartRateSender.ConnectionStateEnum.Disconnected;
+                        else if (answer.Payload[0] != 0)
                             sender.ConnectionState = HeartRateSender.ConnectionStateEnum.Disconnected;
                         else if (answer.Payload[1] != 0)
-                            sender.ConnectionState = HeartRateSender.ConnectionStateEnum.Disconnected;
-                        else if (answer.Payload[2] != 0)
                             sender.ConnectionState = HeartRateSender.ConnectionStateEnum.Disconnected;
                     }
                     catch (Exception)

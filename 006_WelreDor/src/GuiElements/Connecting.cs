@@ -244,8 +244,9 @@ namespace WelreDor.GuiElements
                         MyInstance.Mydk.RemoveObserver(MyInstance);
                         if (MyInstance.IsHandleCreated && !MyInstance.IsDisposed)
                         {
-                            // Close must run on the form's own thread.
-                            MyInstance.Invoke(new VoidDelegate(MyInstance.Close));
+                            // Must run on the form's own thread. Dispose, because Mono ignores Close on a form
+                            // it disabled while another thread shows a modal dialog.
+                            MyInstance.Invoke(new VoidDelegate(MyInstance.Dispose));
                         }
                     }
                     MyInstance = null;

@@ -76,7 +76,7 @@ namespace WelreDor.GuiElements
                 file.Close();
                 if (filesInFile != 1)
                 {
-                    errorDescription = m_ResourceManager.GetString("ACCFileMissing");
+                    errorDescription = m_ResourceManager.GetString("FileMissing");
                     return false; // only one flashfile is allowed
                 }
                 if (!infofile)

@@ -16,14 +16,19 @@ namespace WelreDor.GuiElements
     /// <summary>
     /// Shows the options of the option map, one page per category, each option as a DisplayProperty
     /// with the value read from the device. Apply writes the changed values in the order of their
-    /// priority and reads all values again. Admin options stay locked, as no admin password is set
-    /// here. A backup (.cco) holds the serialized DisplayProperties; restoring one shows its values
-    /// as changes to be applied.
+    /// priority and reads all values again. Admin options stay locked (DisplayProperty's adminpwSet):
+    /// no admin password is entered here, so neither the editors nor a restore change them. A backup
+    /// (.cco) holds the serialized DisplayProperties; restoring one shows its values as changes to
+    /// be applied.
     /// </summary>
     public class OptionsDialog : Form
     {
         public delegate void SetDeviceDelegate(CodeGenerator.IDeviceObject device);
 
+        /// <summary>
+        /// The option map, in the program's html folder.
+        /// </summary>
+        public static string MapFile = Application.StartupPath + "\\html\\MCU4-5 Options Map.xml";
         private ResourceManager m_ResourceManager;
         private TabControl tcCategories;
         private Button btApply;
@@ -49,6 +54,9 @@ namespace WelreDor.GuiElements
             Button btBackup = new Button();
             btBackup.Text = m_ResourceManager.GetString("Backup");
             btBackup.Click += new EventHandler(btBackup_Click);
+            Button btRestore = new Button();
+            btRestore.Text = "Restore";
+            btRestore.Click += new EventHandler(btRestore_Click);
             Button btClose = new Button();
             btClose.Text = "Close";
             btClose.Click += delegate { Close(); };
@@ -56,7 +64,7 @@ namespace WelreDor.GuiElements
             buttons.Dock = DockStyle.Bottom;
             buttons.FlowDirection = FlowDirection.RightToLeft;
             buttons.Height = 35;
-            buttons.Controls.AddRange(new Control[] { btClose, this.btApply, btBackup });
+            buttons.Controls.AddRange(new Control[] { btClose, this.btApply, btRestore, btBackup });
             this.Controls.Add(this.tcCategories);
             this.Controls.Add(buttons);
             this.Text = m_ResourceManager.GetString("Options");
@@ -122,6 +130,7 @@ namespace WelreDor.GuiElements
             }
             if (MyOptionsService == null)
             {
+                ReadMap();
                 MyProperties = restored;
                 ShowProperties();
             }
@@ -136,8 +145,7 @@ namespace WelreDor.GuiElements
         /// </summary>
         private void ReadOptions()
         {
-            MyMap = new OptionMapXml();
-            MyMap.ReadXMLFile(Application.StartupPath + "\\html\\MCU4-5 Options Map.xml", Path.Combine(Configuration.getInstance().DataFolder, @"Settings\UserDimensions.xml"));
+            ReadMap();
             List<Option> options = new List<Option>(MyMap.OptionsUser);
             options.AddRange(MyMap.OptionsAdmin);
             List<DisplayProperty> properties = new List<DisplayProperty>();
@@ -162,7 +170,7 @@ namespace WelreDor.GuiElements
                 }
                 DisplayProperty p = DisplayProperty.MakeProperty(option, null, min, max, value, option.CategoryID, false);
                 int restoredValue;
-                if (MyRestoreValues.TryGetValue(p.OptionsNumberText, out restoredValue))
+                if (!option.isAdmin && MyRestoreValues.TryGetValue(p.OptionsNumberText, out restoredValue))
                 {
                     p.RefreshValueControl(restoredValue);
                     p.ValueIsDirty = restoredValue != p.LastKnownDeviceValue;
@@ -172,6 +180,15 @@ namespace WelreDor.GuiElements
             properties.Sort(new DisplayPropertyComparer());
             MyProperties = properties;
             ShowProperties();
+        }
+
+        /// <summary>
+        /// The option map and the preferred units of its options.
+        /// </summary>
+        private void ReadMap()
+        {
+            MyMap = new OptionMapXml();
+            MyMap.ReadXMLFile(MapFile, Path.Combine(Configuration.getInstance().DataFolder, @"Settings\UserDimensions.xml"));
         }
 
         /// <summary>
@@ -223,11 +240,13 @@ namespace WelreDor.GuiElements
         private TableLayoutPanel AddPage(string name)
         {
             TableLayoutPanel table = new TableLayoutPanel();
-            table.Dock = DockStyle.Fill;
-            table.AutoScroll = true;
+            // Sized to its rows, so that the last row is not stretched over the page.
+            table.Dock = DockStyle.Top;
+            table.AutoSize = true;
             table.ColumnCount = 4;
             table.RowCount = 0;
             TabPage page = new TabPage(name);
+            page.AutoScroll = true;
             page.Controls.Add(table);
             tcCategories.TabPages.Add(page);
             return table;
@@ -256,6 +275,14 @@ namespace WelreDor.GuiElements
         }
 
         private void btApply_Click(object sender, EventArgs e)
+        {
+            Apply();
+        }
+
+        /// <summary>
+        /// Writes the changed values to the device and reads all options again.
+        /// </summary>
+        public void Apply()
         {
             if (MyOptionsService == null) return;
             bool failed = false;
@@ -293,11 +320,28 @@ namespace WelreDor.GuiElements
             dlg.InitialDirectory = Configuration.getInstance().DataFolder;
             dlg.RestoreDirectory = true;
             if (dlg.ShowDialog() != DialogResult.OK) return;
+            Backup(dlg.FileName);
+        }
+
+        private void btRestore_Click(object sender, EventArgs e)
+        {
+            OpenFileDialog dlg = new OpenFileDialog();
+            dlg.Filter = "cco files (*.cco)|*.cco|All files (*.*)|*.*";
+            dlg.InitialDirectory = Configuration.getInstance().DataFolder;
+            dlg.RestoreDirectory = true;
+            if (dlg.ShowDialog() == DialogResult.OK) LoadRestoreFile(dlg.FileName);
+        }
+
+        /// <summary>
+        /// Writes the shown options with their values to a .cco file.
+        /// </summary>
+        public void Backup(string fileName)
+        {
             try
             {
                 XmlWriterSettings settings = new XmlWriterSettings();
                 settings.Indent = true;
-                using (XmlWriter writer = XmlWriter.Create(dlg.FileName, settings))
+                using (XmlWriter writer = XmlWriter.Create(fileName, settings))
                 {
                     writer.WriteStartElement("Options");
                     foreach (DisplayProperty p in MyProperties)
@@ -325,7 +369,7 @@ namespace WelreDor.GuiElements
                     e.Cancel = true;
                     return;
                 }
-                if (res == DialogResult.Yes) btApply_Click(this, e);
+                if (res == DialogResult.Yes) Apply();
             }
             ControlConfiguration.getInstance().OptionsViewDefaultLocationAndSize = new DefaultLocationAndSize(Location, Size, WindowState == FormWindowState.Maximized);
         }

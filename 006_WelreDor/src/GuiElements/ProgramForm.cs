@@ -85,6 +85,8 @@ namespace WelreDor.GuiElements
             try
             {
                 written = MyCore.InvokeStep1();
+                // Only a countdown reported after StartUpdate counts; subscribing reports the idle 0.
+                PageCountdownDone = false;
                 done = written && MyCore.InvokeStep2(swVersion);
                 // Each page the device has taken over is reported by the countdown; a minute
                 // without any report ends the wait.

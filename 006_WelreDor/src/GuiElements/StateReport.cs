@@ -74,8 +74,8 @@ namespace WelreDor.GuiElements
                 s.WriteLine(this.textBoxOptionValues.Text);
                 s.Close();
                 // xdop
-                String xdopLogPath = Path.Combine(Configuration.getInstance().DataFolder, @"XDOP\LOG");
-                // Directory.GetFiles throws when XDOP\LOG is missing, which ends in the error
+                String xdopLogPath = Path.Combine(Configuration.getInstance().DataFolder, @"XDOP\Log");
+                // Directory.GetFiles throws when XDOP\Log is missing, which ends in the error
                 // message; the description cache folder below is optional instead.
                 foreach (string fileName in Directory.GetFiles(xdopLogPath))
                 {

@@ -95,7 +95,7 @@ namespace WelreDor.PropertyControl
                 this.Units.Add("m/s", 1);
                 this.Units.Add("km/h", 3.6);
                 this.Units.Add("mph", 2.2369362912);
-                this.Units.Add("m/min", 1.0 / 60.0);
+                this.Units.Add("m/min", 60);
                 needsDigitPrecision = true;
                 break;
             case Dimensions.Switch:

@@ -38,7 +38,7 @@ namespace WelreDor.GuiElements.HeartRateSelection
             this.Text = "Heart rate";
             this.StartPosition = FormStartPosition.CenterScreen;
             HeartRateManager.Instance.DevicesChanged += new EventHandler(Instance_DevicesChanged);
-            this.HandleCreated += delegate { Fill(); };
+            this.Shown += delegate { Fill(); }; // once the list has its handle (its rows post their updates to it)
             this.FormClosed += new FormClosedEventHandler(HeartRateSelection_FormClosed);
         }
 

@@ -39,7 +39,9 @@ for kind in "${kinds[@]}"; do
   sleep infinity | mono "$root/stubs/DeviceStandIn/bin/Debug/net48/DeviceStandIn.exe" "$kind" "$run/$kind-board" &
   echo "$kind stand-in: port $run/$kind"
 done
-# the program's settings live in the data folder named in its Settings/Configuration.xml
+# the program's settings live in the data folder named in its Settings/Configuration.xml (as the installer leaves it)
 printf '<Root><DataFolder>%s</DataFolder></Root>\n' "$run/data" > "$out/Settings/Configuration.xml"
+[ -f "$run/data/Settings/Configuration.xml" ] || csharp -r:"$out/CommonClasses.dll" -e \
+  "var c = CommonClasses.Configuration.getInstance(\"$run/data\"); c.load(); c.DataFolder = \"$run/data\"; c.save();"
 cd "$out"
 mono WelreDor.exe "$@"

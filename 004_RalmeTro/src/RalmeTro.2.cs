@@ -341,6 +341,10 @@ namespace RalmeTro
                 // Create a synchronous callback object
                 CommunicationObject communication = new CommunicationObject(request, new CommunicationReply(CallbackSyncMessageCom));
 
+                // SyncLockObject is taken before the request is queued, so the reply's Pulse
+                // cannot come before this thread waits for it.
+                lock (SyncLockObject)
+                {
                 lock (lockQueues)
                 {
                     if (priority == Priority.urgent)
@@ -353,8 +357,6 @@ namespace RalmeTro
                     Monitor.Pulse(lockQueues);
                 }
 
-                lock (SyncLockObject)
-                {
                     // Waits in 1 second slices with no overall limit; only AbortThreads ends the
                     // wait without a reply.
                     while (Monitor.Wait(SyncLockObject, 1000) == false)

@@ -6,21 +6,21 @@ using System.Windows.Forms;
 namespace WelreDor.GuiElements
 {
     /// <summary>
-    /// Window around the elevation control of the panel. The panel keeps one instance
-    /// and passes the device on every click.
+    /// Window around one of the panel's device controls (elevation, speed and acceleration). The panel
+    /// keeps one instance and passes the device on every click.
     /// </summary>
-    public class Elevation : Form
+    public class ControlWindow : Form
     {
-        private pelroRix.ElevationControl elevationControl1;
+        private pelroRix.IGaldeviaControl control;
 
-        public Elevation()
+        protected ControlWindow(Control control, string textKey)
         {
             ResourceManager m_ResourceManager = new ResourceManager("WelreDor.TextResource", Assembly.GetExecutingAssembly());
-            this.elevationControl1 = new pelroRix.ElevationControl();
-            this.elevationControl1.Dock = DockStyle.Fill;
-            this.ClientSize = this.elevationControl1.Size;
-            this.Controls.Add(this.elevationControl1);
-            this.Text = m_ResourceManager.GetString("Elevation");
+            this.control = (pelroRix.IGaldeviaControl)control;
+            control.Dock = DockStyle.Fill;
+            this.ClientSize = control.Size;
+            this.Controls.Add(control);
+            this.Text = m_ResourceManager.GetString(textKey);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.ShowInTaskbar = false;
@@ -28,7 +28,7 @@ namespace WelreDor.GuiElements
 
         public void setDevice(CodeGenerator.IDeviceObject device)
         {
-            elevationControl1.setDevice(device);
+            control.setDevice(device);
         }
 
         /// <summary>
@@ -44,5 +44,10 @@ namespace WelreDor.GuiElements
             BringToFront();
             Activate();
         }
+    }
+
+    public class Elevation : ControlWindow
+    {
+        public Elevation() : base(new pelroRix.ElevationControl(), "Elevation") { }
     }
 }

@@ -15,9 +15,12 @@ dotnet build "$root/stubs/DeviceStandIn/DeviceStandIn.csproj" -nologo -v q >/dev
 mkdir -p "$run/data"
 gcc -shared -fPIC -O2 -o "$run/ptyshim.so" "$root/stubs/ptyshim/ptyshim.c" -ldl
 export LD_PRELOAD="$run/ptyshim.so" MONO_IOMAP=all
-usb='SYSTEM\CurrentControlSet\Enum\USB\VID_2458&PID_0001' links=()
+usb='SYSTEM\CurrentControlSet\Enum\USB\VID_2458&PID_0001' links=() devices=()
 cleanup() {
-  kill $(jobs -p) 2>/dev/null || true
+  pkill -P $$ 2>/dev/null || true
+  for dev in "${devices[@]}"; do
+    csharp -e "Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@\"HARDWARE\\DEVICEMAP\\SERIALCOMM\", true).DeleteValue(\"$dev\", false);"
+  done
   for link in "${links[@]}"; do
     rm -f "$link"
     csharp -e "Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@\"$usb\\${link#/dev/ttyACM}\", false);"
@@ -34,7 +37,8 @@ for kind in "${kinds[@]}"; do
     ln -s "$(readlink "$run/$kind")" /dev/ttyACM$n && links+=(/dev/ttyACM$n)
     csharp -e "Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@\"$usb\\$n\\Device Parameters\").SetValue(\"PortName\", \"/dev/ttyACM$n\");"
   else
-    csharp -e "Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@\"HARDWARE\\DEVICEMAP\\SERIALCOMM\").SetValue(\"$(readlink "$run/$kind")\", \"$run/$kind\");"
+    devices+=("$(readlink "$run/$kind")")
+    csharp -e "Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@\"HARDWARE\\DEVICEMAP\\SERIALCOMM\").SetValue(\"${devices[-1]}\", \"$run/$kind\");"
   fi
   sleep infinity | mono "$root/stubs/DeviceStandIn/bin/Debug/net48/DeviceStandIn.exe" "$kind" "$run/$kind-board" &
   echo "$kind stand-in: port $run/$kind"

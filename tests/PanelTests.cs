@@ -171,6 +171,36 @@ namespace Tests
         }
 
         [Test]
+        public void ProfileStepShowsItsRemainingDistance()
+        {
+            using (StandIn standIn = new StandIn())
+            using (PrgButtons buttons = new PrgButtons())
+            {
+                IDeviceObject device = Mcu5(standIn.Start("mcu5"));
+                ISTreadmillUserControl control = Service<ISTreadmillUserControl>(device, TreadmillUserControl.CodeGeneratorServiceType);
+                try
+                {
+                    buttons.setDevice(device);
+                    control.StartProfile(1, 100, 100, 100);
+                    // the stand-in's steps are measured by distance and end 200 on
+                    Form dialog = null;
+                    Func<string> shown = () => (string)dialog.Invoke(new Func<string>(() => dialog.Controls.Find("label1", true)[0].Text));
+                    int first = 0, later = 0;
+                    Assert.IsTrue(Until(() => (dialog = OpenForm("DisplayCountDown")) != null && int.TryParse(shown(), out first)));
+                    Assert.IsTrue(Until(() => int.TryParse(shown(), out later) && later < first));
+                    Assert.Greater(later, 0);
+                    // the end of the profile closes the window (and its thread)
+                    control.Stop();
+                    Assert.IsTrue(Until(() => OpenForm("DisplayCountDown") == null));
+                }
+                finally
+                {
+                    device.DisposeDevice();
+                }
+            }
+        }
+
+        [Test]
         public void PauseStopsTheBelt()
         {
             using (StandIn standIn = new StandIn())

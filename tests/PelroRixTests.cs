@@ -129,11 +129,18 @@ namespace Tests
             using (StandIn standIn = new StandIn())
             {
                 IDeviceObject device = Connect(board, standIn.Start(board));
-                QuickStopButton button = new QuickStopButton();
+                QuickStopButton button = new QuickStopButton { Size = new System.Drawing.Size(67, 98) };
+                using (Form form = new Form())
                 try
                 {
+                    // laid out as the panel's designer does; a change of Enabled scales the button by its parent
+                    form.Controls.Add(button);
+                    button.afterDesignerInit();
                     button.setDevice(device);
                     Assert.AreEqual(enabled, button.Enabled);
+                    button.Enabled = !enabled;
+                    button.Enabled = enabled;
+                    Assert.GreaterOrEqual(button.Width, 67);
                     if (!enabled) return;
                     Drive(device).SetDriveSpeed(3f, 1, 0f);
                     button.QuickStopButtonMouseClick(true);

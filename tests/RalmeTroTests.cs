@@ -84,6 +84,28 @@ namespace Tests
         }
 
         [Test]
+        public void LostBoardIsClosedWhileTheFailsafeGoesOnSending()
+        {
+            Connect("v2", r => new Treadmill_MCU4__Device_Simulation_V2(r));
+            ISTreadmillGeneralConfig config = Service<ISTreadmillGeneralConfig>(TreadmillGeneralConfig.CodeGeneratorServiceType);
+            bool closed = false;
+            System.Threading.Thread failsafe = new System.Threading.Thread(() =>
+            {
+                byte old = 0;
+                while (!closed) config.SetFailSafeTimeout(10, ref old);
+            }) { IsBackground = true };
+            failsafe.Start();
+            board.StopDevice();
+            System.Threading.Thread.Sleep(2000);
+            // as the program's reconnect does: the lost device is disposed while the failsafe still sends
+            CodeGenerator.IDeviceObject lost = device;
+            device = null;
+            System.Threading.Tasks.Task close = System.Threading.Tasks.Task.Run(() => lost.DisposeDevice());
+            Assert.IsTrue(close.Wait(30000));
+            closed = true;
+        }
+
+        [Test]
         public void AnswerWithWrongChecksum_IsRefusedWithNackAndSentAgain()
         {
             Connect("v2", r => new Treadmill_MCU4__Device_Simulation_V2(r));

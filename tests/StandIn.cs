@@ -48,6 +48,13 @@ namespace Tests
             return device.StandardOutput.ReadLine();
         }
 
+        /// <summary>The device is gone (its end of the line stays open, as an unplugged board's cable).</summary>
+        public void StopDevice()
+        {
+            device.Kill();
+            device.WaitForExit();
+        }
+
         private static Process Run(string program, string arguments)
         {
             ProcessStartInfo info = new ProcessStartInfo(program, arguments);

@@ -340,11 +340,8 @@ namespace RalmeTro
             {
                 // Create a synchronous callback object
                 CommunicationObject communication = new CommunicationObject(request, new CommunicationReply(CallbackSyncMessageCom));
+                this.currentResponse = null;
 
-                // SyncLockObject is taken before the request is queued, so the reply's Pulse
-                // cannot come before this thread waits for it.
-                lock (SyncLockObject)
-                {
                 lock (lockQueues)
                 {
                     if (priority == Priority.urgent)
@@ -357,9 +354,12 @@ namespace RalmeTro
                     Monitor.Pulse(lockQueues);
                 }
 
+                lock (SyncLockObject)
+                {
                     // Waits in 1 second slices with no overall limit; only AbortThreads ends the
-                    // wait without a reply.
-                    while (Monitor.Wait(SyncLockObject, 1000) == false)
+                    // wait without a reply. A reply that came before the wait (its Pulse past) is
+                    // taken at once.
+                    while (this.currentResponse == null && Monitor.Wait(SyncLockObject, 1000) == false)
                     {
                         // If the thread has been stopped return NULL
                         if (AbortThreads)

@@ -184,7 +184,12 @@ namespace DeviceStandIn
                 case "Terminal.KeyUp": State["Terminal.KeyState"] = "00"; return a;
                 case "Terminal.Beep": State["Terminal.BuzzerTime"] = a[0]; return a;
                 case "UserControl.StartManual": Start(2, MinSpeed); return a;
-                case "UserControl.StartProfile": Kept["UserControl.Profile"] = a; Start(3, MinSpeed); return a;
+                case "UserControl.StartProfile":
+                    // its steps are 200 m long: the first ends 200 m on (the step end that GetProfileStatus answers)
+                    Kept["UserControl.Profile"] = a;
+                    Kept["UserControl.ProfileStepInterval"] = new[] { Text(Math.Floor(Number("Measures.Distance")) + 200) };
+                    Start(3, MinSpeed);
+                    return a;
                 case "UserControl.StartHeartRateControl": Kept["UserControl.Hrc"] = a; Start(4, MinSpeed); return a;
                 case "UserControl.Cooldown": Start(2, double.Parse(a[0], Inv)); State["DirectControl.FinalGrade"] = a[1]; return a;
                 case "UserControl.Stop": Stop(false); return a;

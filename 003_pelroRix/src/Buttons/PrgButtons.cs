@@ -429,7 +429,7 @@ namespace pelroRix.Buttons
                                 }
                                 else
                                 {
-                                    MyCurrentProfilTimeRemainingDialog.Invoke(new DisplayCountDown.SetDistanceDelegate(MyCurrentProfilTimeRemainingDialog.setDistance), timeremain);
+                                    MyCurrentProfilTimeRemainingDialog.Invoke(new DisplayCountDown.SetDistanceDelegate(MyCurrentProfilTimeRemainingDialog.setDistance), (int)timeremain);
                                 }
                             }
 

@@ -103,7 +103,8 @@ namespace pelroRix.Buttons
             // Enabling or disabling rereads the device versions, so a too-old device can switch
             // the button off again.
             setMyDeviceCode();
-            scale(this, new EventArgs());
+            if (this.Parent != null)
+                scale(this.Parent, new EventArgs());
         }
 
         #region Component Designer generated code

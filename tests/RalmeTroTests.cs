@@ -101,8 +101,9 @@ namespace Tests
             CodeGenerator.IDeviceObject lost = device;
             device = null;
             System.Threading.Tasks.Task close = System.Threading.Tasks.Task.Run(() => lost.DisposeDevice());
-            Assert.IsTrue(close.Wait(30000));
+            bool done = close.Wait(30000);
             closed = true;
+            Assert.IsTrue(done);
         }
 
         [Test]

@@ -185,7 +185,7 @@ namespace DeviceStandIn
                 case "Terminal.Beep": State["Terminal.BuzzerTime"] = a[0]; return a;
                 case "UserControl.StartManual": Start(2, MinSpeed); return a;
                 case "UserControl.StartProfile":
-                    // its steps are 200 m long: the first ends 200 m on (the step end that GetProfileStatus answers)
+                    // the first step ends 200 m on (the step end that GetProfileStatus answers, until SetProfileStepInterval moves it)
                     Kept["UserControl.Profile"] = a;
                     Kept["UserControl.ProfileStepInterval"] = new[] { Text(Math.Floor(Number("Measures.Distance")) + 200) };
                     Start(3, MinSpeed);

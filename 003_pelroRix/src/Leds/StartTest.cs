@@ -103,7 +103,8 @@ namespace pelroRix.Leds
                 this.MyServiceDirectControl = serviceDirectContol;
                 this.MyServiceOptions = serviceOptions;
                 // The test list is fetched on a worker thread. GetAllowedTests passes each change
-                // to the combo through Invoke.
+                // to the combo through Invoke, so the handle is made before it starts.
+                if (!this.IsHandleCreated) this.CreateHandle();
                 System.Threading.Thread ListThread = new System.Threading.Thread(new System.Threading.ThreadStart(GetAllowedTests));
                 ListThread.Start();
 

@@ -194,10 +194,9 @@ namespace CommonClasses {
                 if (!File.Exists(configFile)) {
                     return new System.Globalization.CultureInfo("en-US"); ;
                 }
-                // Only the UI culture is saved, and both cultures are restored to it. A thread
-                // whose CurrentCulture differed from its UI culture comes back with CurrentCulture
-                // changed.
+                // Both the UI culture and the formatting culture are saved and restored separately.
                 System.Globalization.CultureInfo language=System.Threading.Thread.CurrentThread.CurrentUICulture;
+                System.Globalization.CultureInfo culture=System.Threading.Thread.CurrentThread.CurrentCulture;
                 System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
                 System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
                 try {
@@ -213,7 +212,7 @@ namespace CommonClasses {
                     return new System.Globalization.CultureInfo("en-US");
                 } finally {
                     System.Threading.Thread.CurrentThread.CurrentUICulture = language;
-                    System.Threading.Thread.CurrentThread.CurrentCulture = language;
+                    System.Threading.Thread.CurrentThread.CurrentCulture = culture;
                 }
             }
         }
@@ -240,6 +239,7 @@ namespace CommonClasses {
                 loaded = true;
                 //Um bei falschen Sprachensettings das Programm nicht abstürzen zu lassen, werden in dieser Prozedur immer die U.S. Culture benutzt
                 System.Globalization.CultureInfo language=System.Threading.Thread.CurrentThread.CurrentUICulture;
+                System.Globalization.CultureInfo culture=System.Threading.Thread.CurrentThread.CurrentCulture;
                 // en-US is used while parsing so that bool, int and culture handling in the file
                 // do not depend on the user's regional settings.
                 System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
@@ -247,7 +247,7 @@ namespace CommonClasses {
                 if (!File.Exists(configFile)) {
                     RestoreDefault();
                     System.Threading.Thread.CurrentThread.CurrentUICulture = language;
-                    System.Threading.Thread.CurrentThread.CurrentCulture = language;
+                    System.Threading.Thread.CurrentThread.CurrentCulture = culture;
                     return true;
                 }
                 // Suppresses the save() that the Language setter would otherwise trigger at the
@@ -362,7 +362,7 @@ namespace CommonClasses {
 
                 //Culture wir auf die alten Werte zurückgestellt
                 System.Threading.Thread.CurrentThread.CurrentUICulture = language;
-                System.Threading.Thread.CurrentThread.CurrentCulture = language;
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
                 loading = false;
                 return false;
             }
@@ -410,6 +410,7 @@ namespace CommonClasses {
         public bool save() {
             try {
                 System.Globalization.CultureInfo language=System.Threading.Thread.CurrentThread.CurrentUICulture;
+                System.Globalization.CultureInfo culture=System.Threading.Thread.CurrentThread.CurrentCulture;
                 System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
                 System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
                 
@@ -501,7 +502,7 @@ namespace CommonClasses {
                 config.Close();
 
                 System.Threading.Thread.CurrentThread.CurrentUICulture = language;
-                System.Threading.Thread.CurrentThread.CurrentCulture = language;
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
             } catch (Exception ) {
                 return false;
             }                

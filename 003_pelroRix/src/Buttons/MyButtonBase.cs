@@ -498,12 +498,13 @@ namespace pelroRix.Buttons
                 return;
             }
             RealBackgroundImage = image;
+            this.BackgroundImage = image;
             // Reading Handle forces the window handle to be created.
             var handle = this.Handle;
 
         
 
-            // Before afterDesignerInit, scale has no base sizes, so only the image is stored.
+            // Before afterDesignerInit, scale has no base sizes, so the image is only stored and shown.
             if (AfterDesignerInit)
             {
                 scale(parent, new EventArgs());

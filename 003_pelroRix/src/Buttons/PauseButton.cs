@@ -95,6 +95,7 @@ namespace pelroRix.Buttons
 						}
 					}
 				}
+				disposed = true;
 			}
 			base.Dispose(disposing);
 		}

@@ -73,6 +73,7 @@ namespace pelroRix.Buttons
                     CountButtonsForWorkerThread++;
                     if (MyWorkerThread == null)
                     {
+                        abortThread = false;
                         MyWorkerThread = new Thread(WorkerThread);
                         // The worker takes the creating thread's UI culture, so culture-dependent
                         // work on it matches the interface.
@@ -232,7 +233,7 @@ namespace pelroRix.Buttons
         private static object LockObject = new object();
         private static int CountButtonsForWorkerThread = 0;
         private static Queue<Object> CountActionsToWork = new Queue<Object>();
-        bool abortThread = false;
+        static volatile bool abortThread = false;
 
         /// <summary>
         /// Event raised when an action of the worker thread failed

@@ -34,6 +34,7 @@ namespace pelroRix.Buttons
         private struct ActionCommand
         {
             public bool mousedown;
+            public UI_Button Owner;
             public char CommandChar;
             public XDOP.schemas_galdevia_org.service.ISTerminalLCD4x4Panel MyUserInterfaceService_V1;
             public XDOP.schemas_galdevia_org.service.ISTerminalLCD6x4Panel MyUserInterfaceService_V3;
@@ -160,21 +161,24 @@ namespace pelroRix.Buttons
                                 action.MyUserInterfaceService_V3.KeyDown(action.CommandChar);
                             }
 
-                            if (ActionCompleted != null)
+                            if (action.Owner.ActionCompleted != null)
                             {
-                                ActionCompleted(true, action.CommandChar, null);
+                                action.Owner.ActionCompleted(true, action.CommandChar, null);
                             }
                         }
                         catch (Exception ex)
                         {
-                            if (ActionCompleted != null)
+                            if (action.Owner.ActionCompleted != null)
                             {
-                                ActionCompleted(false, action.CommandChar, ex);
+                                action.Owner.ActionCompleted(false, action.CommandChar, ex);
                             }
                             // After a failed key-down, all queued presses and releases are
                             // dropped, so no release is sent later for a key whose press never
-                            // arrived. This runs outside the queue lock.
-                            ActionUPandDowns.Clear();
+                            // arrived. This runs under the queue lock.
+                            lock (ActionUPandDowns)
+                            {
+                                ActionUPandDowns.Clear();
+                            }
                         }
                     }
                     else
@@ -192,16 +196,16 @@ namespace pelroRix.Buttons
                             {
                                 action.MyUserInterfaceService_V3.KeyUp(action.CommandChar);
                             }
-                            if (ActionCompleted != null)
+                            if (action.Owner.ActionCompleted != null)
                             {
-                                ActionCompleted(true, action.CommandChar, null);
+                                action.Owner.ActionCompleted(true, action.CommandChar, null);
                             }
                         }
                         catch (Exception ex)
                         {
-                            if (ActionCompleted != null)
+                            if (action.Owner.ActionCompleted != null)
                             {
-                                ActionCompleted(false, action.CommandChar, ex);
+                                action.Owner.ActionCompleted(false, action.CommandChar, ex);
                             }
                         }
                     }
@@ -209,9 +213,9 @@ namespace pelroRix.Buttons
             }
             catch (Exception ex)
             {
-                 // Rethrowing here ends the worker and replaces the stack trace. The finally block
+                 // Logging here ends the worker without rethrowing. The finally block
                  // clears MyWorkerThread, so the next button constructed starts a new worker.
-                 throw ex;
+                 log.Error("error in worker thread", ex);
             }
             finally
             {
@@ -258,7 +262,7 @@ namespace pelroRix.Buttons
                     }
                     lock (ActionUPandDowns)
                     {
-                        ActionUPandDowns.Enqueue(new ActionCommand(false, MyCommandChar, Service_userinterfaceService, Service_userinterfaceServiceMCU2));
+                        ActionUPandDowns.Enqueue(new ActionCommand(false, MyCommandChar, Service_userinterfaceService, Service_userinterfaceServiceMCU2) { Owner = this });
                         Monitor.Pulse(ActionUPandDowns);
                     }
                 }
@@ -334,7 +338,7 @@ namespace pelroRix.Buttons
                 }
                 lock (ActionUPandDowns)
                 {
-                    ActionUPandDowns.Enqueue(new ActionCommand(true, MyCommandChar, Service_userinterfaceService, Service_userinterfaceServiceMCU2));
+                    ActionUPandDowns.Enqueue(new ActionCommand(true, MyCommandChar, Service_userinterfaceService, Service_userinterfaceServiceMCU2) { Owner = this });
                     Monitor.Pulse(ActionUPandDowns);
                 }
             }

@@ -709,7 +709,10 @@ namespace pelroRix
                     this.MyUserInterfaceService = (ISTerminalLCD6x4Panel)obj2;
                 }
             }
-            this.MyUserControlService.ControlStatusChanged += new OnChangeTreadmillUserControlControlStatus(this.MyUserControlService_ControlStatusChanged);
+            if (this.MyUserControlService != null)
+            {
+                this.MyUserControlService.ControlStatusChanged += new OnChangeTreadmillUserControlControlStatus(this.MyUserControlService_ControlStatusChanged);
+            }
             if (this.MyDirectControlService == null)
             {
                 // A device without a direct-control service is rejected, because set relies on

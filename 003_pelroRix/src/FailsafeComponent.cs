@@ -28,8 +28,8 @@ namespace pelroRix
                 // does not keep counting down the timeout after shutdown.
                 if (disposing && (MyWorkerThread != null) && MyWorkerThread.IsAlive)
                 {
-                    abortThread = true;
                     StopFailsafe();
+                    abortThread = true;
 
                     lock (lockobjectB)
                     {
@@ -282,6 +282,7 @@ namespace pelroRix
             InitializeComponent();
             if (!isDesignmode())
             {
+                m_ResourceManager = new System.Resources.ResourceManager("pelroRix.TextResource", System.Reflection.Assembly.GetExecutingAssembly());
                 GeneralSources.Logging.LoggerConfig.configLogger(CommonClasses.CommonFunctions.LoggerPath);
                 log = GeneralSources.Logging.Logger.GetLogger(typeof(FailSafeComponent));
             }
@@ -452,12 +453,11 @@ namespace pelroRix
                 }
                 catch (Exception ex)
                 {
-                    // Clearing the field lets Dispose skip the join. The loop itself keeps running
+                    // The field is cleared only when the worker ends. The loop itself keeps running
                     // unless abortThread is set.
-                    MyWorkerThread = null;
-
                     if (abortThread)
                     {
+                        MyWorkerThread = null;
                         return;
                     }
                     else if (ex is System.Threading.ThreadAbortException)

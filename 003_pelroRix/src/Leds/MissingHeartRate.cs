@@ -120,25 +120,27 @@ namespace pelroRix.Leds
 
         static public void CloseWindow ()
         {
+            MissingHeartRate window;
             lock (lockme)
             {
-                if (MyWindow != null)
+                window = MyWindow;
+                // The field is cleared before Invoke runs, so the next ShowWindow always
+                // creates a fresh form.
+                MyWindow = null;
+            }
+            if (window != null)
+            {
+                // These handlers are raised on service threads, so Invoke runs Hide and
+                // Dispose on the thread that created the window handle.
+                try
                 {
-                    // These handlers are raised on service threads, so Invoke runs Hide and
-                    // Dispose on the thread that created the window handle.
-                    try
-                    {
-                        // Hide and Dispose Window using the Delegate
-                        MyWindow.Invoke(new VoidDelegate(MyWindow.Hide));
-                        MyWindow.Invoke(new VoidDelegate(MyWindow.Dispose));
-                    }
-                    catch (Exception)
-                    {
-                        // nothing to do in this case
-                    }
-                    // The field is cleared even when Invoke throws, so the next ShowWindow always
-                    // creates a fresh form.
-                    MyWindow = null;
+                    // Hide and Dispose Window using the Delegate
+                    window.Invoke(new VoidDelegate(window.Hide));
+                    window.Invoke(new VoidDelegate(window.Dispose));
+                }
+                catch (Exception)
+                {
+                    // nothing to do in this case
                 }
             }
         }

@@ -381,9 +381,10 @@ namespace pelroRix.Leds
 
         private void nupAge_ValueChanged(object sender, EventArgs e)
         {
-            // Only the upper limit follows the age; the lower limit keeps its value. Age 40 gives
-            // 140.
+            // Both limits follow the age; the lower limit stays 10 below the upper. Age 40 gives
+            // 140 and 130.
             nupMaxHeartRate.value = 180 - nupAge.value;
+            nupMinHeartRate.value = (180 - nupAge.value) - 10;
         }
 
     }

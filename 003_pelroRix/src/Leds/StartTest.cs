@@ -175,7 +175,8 @@ namespace pelroRix.Leds
             // Runs on the worker thread started in setService. Only permitted tests are listed,
             // and an entry whose read throws is left out without notice.
             byte Listlength = 0;
-            this.MyServiceUsercontrol.GetTestListSize(ref Listlength);
+            try { this.MyServiceUsercontrol.GetTestListSize(ref Listlength); }
+            catch (Exception) { Listlength = 0; }
             byte i = 0;
             byte permission = 0;
             byte usercontrolmode = 0;

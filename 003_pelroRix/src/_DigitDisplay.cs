@@ -239,6 +239,7 @@ namespace pelroRix
 			MyOnPaintArgs.deltaYPoint = 0; 
 			MyOnPaintArgs.dotWith = g.MeasureString(".", MyFont, 5000, format).Width;
 			MyOnPaintArgs.Ascent = (int)((MyFont.FontFamily.GetCellAscent(FontStyle.Bold)*MyFont.Size)/MyFont.FontFamily.GetEmHeight(FontStyle.Bold));
+			g.Dispose();
 			Invalidate();
 		}
 		#endregion
@@ -282,9 +283,11 @@ namespace pelroRix
 				// A letter wider than the '0' cell is drawn into a bitmap and squeezed to the cell
 				// width. Any other character is centred in its cell and may overflow it.
 				if (isChar(MyDisplay.digit4.digit)&&(cwidth4>MyOnPaintArgs.Charwidth)){
+					MyTempCharBitmap.Dispose();
 					MyTempCharBitmap = new Bitmap((int)(cwidth4+1.0f), (int)(Height+1));
 					Graphics TempCharGraphics = Graphics.FromImage(MyTempCharBitmap);
-					TempCharGraphics.FillRectangle(new System.Drawing.SolidBrush(BackColor), new Rectangle(0, 0, MyTempCharBitmap.Width, MyTempCharBitmap.Height));
+					using (System.Drawing.SolidBrush BackBrush = new System.Drawing.SolidBrush(BackColor))
+						TempCharGraphics.FillRectangle(BackBrush, new Rectangle(0, 0, MyTempCharBitmap.Width, MyTempCharBitmap.Height));
 					TempCharGraphics.DrawString(MyDisplay.digit4.digit.ToString(), MyFont, MyPaintBrush, 0.0f, 0.0f, MyStringFormat);
 					TempCharGraphics.Dispose();
 					g.DrawImage(MyTempCharBitmap, new RectangleF(strPosX, textY, MyOnPaintArgs.Charwidth, (float)Height));
@@ -300,9 +303,11 @@ namespace pelroRix
 			strPosX -= (int)MyOnPaintArgs.Charwidth;
 			if ((!MyDisplay.digit3.blinking)||(MyDisplay.blinkState)) {
 				if (isChar(MyDisplay.digit3.digit)&&(cwidth3>MyOnPaintArgs.Charwidth)) {
+					MyTempCharBitmap.Dispose();
 					MyTempCharBitmap = new Bitmap((int)(cwidth3+1.0f), (int)(Height+1));
 					Graphics TempCharGraphics = Graphics.FromImage(MyTempCharBitmap);
-					TempCharGraphics.FillRectangle(new System.Drawing.SolidBrush(BackColor), new Rectangle(0, 0, MyTempCharBitmap.Width, MyTempCharBitmap.Height));
+					using (System.Drawing.SolidBrush BackBrush = new System.Drawing.SolidBrush(BackColor))
+						TempCharGraphics.FillRectangle(BackBrush, new Rectangle(0, 0, MyTempCharBitmap.Width, MyTempCharBitmap.Height));
 					TempCharGraphics.DrawString(MyDisplay.digit3.digit.ToString(), MyFont, MyPaintBrush, 0.0f, 0.0f, MyStringFormat);
 					TempCharGraphics.Dispose();
 					g.DrawImage(MyTempCharBitmap, new RectangleF(strPosX, textY, MyOnPaintArgs.Charwidth, (float)Height));
@@ -339,9 +344,11 @@ namespace pelroRix
 			strPosX -= (int)MyOnPaintArgs.Charwidth;
 			if ((!MyDisplay.digit2.blinking)||(MyDisplay.blinkState)) {
 				if (isChar(MyDisplay.digit2.digit)&&(cwidth2>MyOnPaintArgs.Charwidth)) {
+					MyTempCharBitmap.Dispose();
 					MyTempCharBitmap = new Bitmap((int)(cwidth2+1.0f), (int)(Height+1));
 					Graphics TempCharGraphics = Graphics.FromImage(MyTempCharBitmap);
-					TempCharGraphics.FillRectangle(new System.Drawing.SolidBrush(BackColor), new Rectangle(0, 0, MyTempCharBitmap.Width, MyTempCharBitmap.Height));
+					using (System.Drawing.SolidBrush BackBrush = new System.Drawing.SolidBrush(BackColor))
+						TempCharGraphics.FillRectangle(BackBrush, new Rectangle(0, 0, MyTempCharBitmap.Width, MyTempCharBitmap.Height));
 					TempCharGraphics.DrawString(MyDisplay.digit2.digit.ToString(), MyFont, MyPaintBrush, 0.0f, 0.0f, MyStringFormat);
 					TempCharGraphics.Dispose();
 					g.DrawImage(MyTempCharBitmap, new RectangleF(strPosX, textY, MyOnPaintArgs.Charwidth, (float)Height));
@@ -358,9 +365,11 @@ namespace pelroRix
 			strPosX -= (int)MyOnPaintArgs.Charwidth;
 			if ((!MyDisplay.digit1.blinking)||(MyDisplay.blinkState)) {
 				if (isChar(MyDisplay.digit1.digit)&&(cwidth1>MyOnPaintArgs.Charwidth)) {
+					MyTempCharBitmap.Dispose();
 					MyTempCharBitmap = new Bitmap((int)(cwidth1+1.0f), (int)(Height+1));
 					Graphics TempCharGraphics = Graphics.FromImage(MyTempCharBitmap);
-					TempCharGraphics.FillRectangle(new System.Drawing.SolidBrush(BackColor), new Rectangle(0, 0, MyTempCharBitmap.Width, MyTempCharBitmap.Height));
+					using (System.Drawing.SolidBrush BackBrush = new System.Drawing.SolidBrush(BackColor))
+						TempCharGraphics.FillRectangle(BackBrush, new Rectangle(0, 0, MyTempCharBitmap.Width, MyTempCharBitmap.Height));
 					TempCharGraphics.DrawString(MyDisplay.digit1.digit.ToString(), MyFont, MyPaintBrush, 0.0f, 0.0f, MyStringFormat);
 					TempCharGraphics.Dispose();
 					g.DrawImage(MyTempCharBitmap, new RectangleF(strPosX, textY, MyOnPaintArgs.Charwidth, (float)Height));

@@ -88,13 +88,13 @@ namespace RalmeTro.Common
              driveStatus = 0;
              ARalmeTro_Message message = MyRalmeTro.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.S01, ""), Priority.normal);
              checkMessageForError(message);
-             actualSpeed = float.Parse(((RalmeTro_Message)message).DataUnit);
+             actualSpeed = float.Parse(((RalmeTro_Message)message).DataUnit, ParsingCulture);
              message = MyRalmeTro.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.S02, ""), Priority.normal);
              checkMessageForError(message);
-             finalSpeed = float.Parse(((RalmeTro_Message)message).DataUnit);
+             finalSpeed = float.Parse(((RalmeTro_Message)message).DataUnit, ParsingCulture);
              message = MyRalmeTro.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.A00, ""), Priority.normal);
              checkMessageForError(message);
-             acceleration = float.Parse(((RalmeTro_Message)message).DataUnit);
+             acceleration = float.Parse(((RalmeTro_Message)message).DataUnit, ParsingCulture);
 
           }
           catch (Exception e)
@@ -131,10 +131,10 @@ namespace RalmeTro.Common
              elevatorStatus = byte.Parse(((RalmeTro_Message)message).DataUnit);
              message = MyRalmeTro.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.E01, ""), Priority.normal);
              checkMessageForError(message);
-             actualGrade = float.Parse(((RalmeTro_Message)message).DataUnit);
+             actualGrade = float.Parse(((RalmeTro_Message)message).DataUnit, ParsingCulture);
              message = MyRalmeTro.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.E03, ""), Priority.normal);
              checkMessageForError(message);
-             finalGrade = float.Parse(((RalmeTro_Message)message).DataUnit);
+             finalGrade = float.Parse(((RalmeTro_Message)message).DataUnit, ParsingCulture);
 
           }
           catch (Exception e)
@@ -227,12 +227,12 @@ namespace RalmeTro.Common
 
 
        /// <summary>
-       /// The grade is sent with one decimal place. It uses the current culture's number format,
-       /// unlike the speed.
+       /// The grade is sent with one decimal place. Like the speed, it uses '.' as the decimal
+       /// separator.
        /// </summary>
        public void SetElevatorGrade(float grade)
        {
-          ARalmeTro_Message message = MyRalmeTro.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.E03, grade.ToString("F1")), Priority.normal);
+          ARalmeTro_Message message = MyRalmeTro.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.E03, grade.ToString("F1", ParsingCulture)), Priority.normal);
           checkMessageForError(message);
        }
        #endregion Methods
@@ -337,7 +337,7 @@ namespace RalmeTro.Common
              checkMessageForError(message);
              // This property and the other status properties below each cost one device round trip
              // per read. None of them caches a value.
-             return float.Parse(((RalmeTro_Message)message).DataUnit);
+             return float.Parse(((RalmeTro_Message)message).DataUnit, ParsingCulture);
           }
        }
 
@@ -349,7 +349,7 @@ namespace RalmeTro.Common
           {
              ARalmeTro_Message message = MyRalmeTro.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.E01, ""), Priority.normal);
              checkMessageForError(message);
-             return float.Parse(((RalmeTro_Message)message).DataUnit);
+             return float.Parse(((RalmeTro_Message)message).DataUnit, ParsingCulture);
           }
        }
 
@@ -361,7 +361,7 @@ namespace RalmeTro.Common
           {
              ARalmeTro_Message message = MyRalmeTro.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.S01, ""), Priority.normal);
              checkMessageForError(message);
-             return float.Parse(((RalmeTro_Message)message).DataUnit);
+             return float.Parse(((RalmeTro_Message)message).DataUnit, ParsingCulture);
           }
        }
 
@@ -396,7 +396,7 @@ namespace RalmeTro.Common
           {
              ARalmeTro_Message message = MyRalmeTro.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.E03, ""), Priority.normal);
              checkMessageForError(message);
-             return float.Parse(((RalmeTro_Message)message).DataUnit);
+             return float.Parse(((RalmeTro_Message)message).DataUnit, ParsingCulture);
           }
        }
 
@@ -406,7 +406,7 @@ namespace RalmeTro.Common
           {
              ARalmeTro_Message message = MyRalmeTro.SendGaldeviaMessageSync(RalmeTro_Message.CreateMessage(RalmeTro_Message.Header_V1_V2.S02, ""), Priority.normal);
              checkMessageForError(message);
-             return float.Parse(((RalmeTro_Message)message).DataUnit);
+             return float.Parse(((RalmeTro_Message)message).DataUnit, ParsingCulture);
           }
        }
 

@@ -255,6 +255,7 @@ namespace RalmeTro
                     case 0:
                         //Upper left displays
                         LRpoint = URpoint = LLpoint = ULpoint = false;
+                        blink[0] = blink[1] = blink[2] = blink[3] = point[0] = point[1] = point[2] = point[3] = false;
                         // A BLINK marker as the last character moves pos past the end, so the
                         // following index throws IndexOutOfRangeException.
                         if (DataUnit[pos]==RalmeTro_Message.BLINK) //blink ist gesetzt
@@ -395,8 +396,8 @@ namespace RalmeTro
                         // UR=8.
                         Point = Point | (ULpoint ? 1 : 0) | (URpoint ? 8 : 0) | (LLpoint ? 2 : 0) | (LRpoint ? 4 : 0);
 
-                            // The blink and point arrays are not reset between groups, so flags
-                            // set in an earlier group carry into later ones.
+                            // The blink and point arrays are reset in state 0, so flags from an
+                            // earlier group do not carry into later ones.
                             sb.Append(UL.ToString() + UR.ToString() + LL.ToString() + LR.ToString() + Pattern.ToString("X1") + Point.ToString("X1") + StatePar.ToString("X1") + ((char)GeneralSources.Special.ASCII._GS).ToString());
                         position=0;
                         break;

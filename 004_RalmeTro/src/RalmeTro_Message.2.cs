@@ -145,8 +145,8 @@ namespace RalmeTro
             // Header
             msg += 1;
             msg += this.MessageLength();
-            // The integer 00 is appended as "0", so only one character is added here.
-            msg += 00;
+            // Two zero characters are appended here.
+            msg += "00";
             msg += this.Header.ToString();
             // The two decimal digits of the data length; a length of 37 gives "37". Lengths of 100
             // or more produce a non-digit in the first place.

@@ -343,10 +343,9 @@ namespace WelreDor
             }
             else if (valueControl is MyOwnNumericUpAndDown)
             {
-                // This is the culture's live NumberFormatInfo, not a copy, so clearing the
-                // separator applies to the thread culture. For a read-only culture the assignment
-                // throws.
-                NumberFormatInfo nfi = Thread.CurrentThread.CurrentUICulture.NumberFormat;
+                // This is a fresh copy of the culture's NumberFormatInfo, so clearing the
+                // separator does not change the thread culture.
+                NumberFormatInfo nfi = new CultureInfo(Thread.CurrentThread.CurrentUICulture.IetfLanguageTag, false).NumberFormat;
                 nfi.NumberGroupSeparator = "";
                 ((MyOwnNumericUpAndDown)valueControl).min = double.Parse(GetDisplayStringValue(MinValue), nfi);
                 ((MyOwnNumericUpAndDown)valueControl).max = double.Parse(GetDisplayStringValue(MaxValue), nfi);
@@ -473,7 +472,7 @@ namespace WelreDor
                             valueNumeric.DecimalDigits = (int)MyOption.Format.Dimension.getDigitPrecisionForUnit(MyOption.Format.PreferedDimensionUnit, MyOption.Format.Step);
                             valueNumeric.MinIntegralDigits = MyOption.Format.MinIntegralDigits;
                         }
-                        NumberFormatInfo nfi = Thread.CurrentThread.CurrentUICulture.NumberFormat;
+                        NumberFormatInfo nfi = new CultureInfo(Thread.CurrentThread.CurrentUICulture.IetfLanguageTag, false).NumberFormat;
                         nfi.NumberGroupSeparator = "";
 
                         if (MyOption.Setter)
@@ -531,7 +530,7 @@ namespace WelreDor
                 if (valueCombo.DropDownStyle == ComboBoxStyle.DropDown)
                 {
                     valueCombo.ListMode = false;
-                    NumberFormatInfo nfi = Thread.CurrentThread.CurrentUICulture.NumberFormat;
+                    NumberFormatInfo nfi = new CultureInfo(Thread.CurrentThread.CurrentUICulture.IetfLanguageTag, false).NumberFormat;
                     nfi.NumberGroupSeparator = "";
                     valueCombo.min = double.Parse(GetDisplayStringValue(minvalue), nfi);
                     valueCombo.max = double.Parse(GetDisplayStringValue(maxvalue), nfi);

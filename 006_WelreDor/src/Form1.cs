@@ -587,6 +587,8 @@ namespace WelreDor
                     MyDk.CancelSearch = true;
                     MyDk.FormClosing = true;
                     MyDk.ThreadAutoSearch = null;
+                    ClosingApplication = false;
+                    e.Cancel = true;
                     return;
                 }
 

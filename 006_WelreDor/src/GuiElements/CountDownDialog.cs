@@ -715,7 +715,7 @@ namespace WelreDor.GuiElements
                     {
                         // Example: TimeIntervall 300, StartTime 1000, newValue 1120 gives 300 -
                         // 120 = 180 seconds left.
-                        uint remaining = (uint)((int)TimeIntervall - (newValue - StartTime));
+                        int remaining = (int)TimeIntervall - (int)(newValue - StartTime);
                         if (remaining > 0)
                         {
                             if (this.countDownDialog.InvokeRequired)
@@ -879,6 +879,8 @@ namespace WelreDor.GuiElements
                             else if (this.MyusercontrolService is RalmeTro.Common.UserControl_Service_Simulation_V1_V2)
                             {
                                 Service_directControlService.SetDriveSpeed(cooldownspeed, 3, 0);
+                                this.Invoke((MethodInvoker)delegate
+                                {
                                 MyDisplayCountdownCoolDown = new DisplayCountDown(MyUserInterfaceService);
                                 this.countDownDialog.setSkipVisible(true);
                                 MyDisplayCountdownCoolDown.setTime(cooldownduration / 60, cooldownduration % 60);
@@ -897,6 +899,7 @@ namespace WelreDor.GuiElements
                                 // Skip on the countdown window now ends the cool-down through
                                 // MyDisplayCountdown_SkipCoolDownCountDown.
                                 this.countDownDialog.SkipCountDown += new EventHandler(MyDisplayCountdown_SkipCoolDownCountDown);
+                                });
                             }
 
                             

@@ -49,8 +49,8 @@ namespace Tests
         }
 
         /// <summary>A firmware file: pages 0, 1, 2 (the first begins with the version text) in the b01 hex entry
-        /// (omitted if hexName is null) and the info file.</summary>
-        private static string MakeFile(string version, string hexName)
+        /// (omitted if hexName is null, its hex digits in lower case if asked) and the info file.</summary>
+        private static string MakeFile(string version, string hexName, bool lowerCase = false)
         {
             StringBuilder hex = new StringBuilder();
             for (int page = 0; page < 3; page++)
@@ -63,7 +63,7 @@ namespace Tests
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".bin");
             using (ZipOutputStream zip = new ZipOutputStream(File.Create(path)))
             {
-                if (hexName != null) Put(zip, hexName, hex.ToString());
+                if (hexName != null) Put(zip, hexName, lowerCase ? hex.ToString().ToLowerInvariant() : hex.ToString());
                 Put(zip, "info.txt", "Applicationversion:1.0\nSoftwareVersion:" + version + "\nDefaultType:5\nDefaultSubType:0\n");
             }
             return path;
@@ -106,10 +106,11 @@ namespace Tests
                 return dialog.ShowDialog();
         }
 
-        [Test]
-        public void UpdateWritesThePagesInOrderAndTheDeviceRunsTheNewFirmware()
+        [TestCase(false)]
+        [TestCase(true)]
+        public void UpdateWritesThePagesInOrderAndTheDeviceRunsTheNewFirmware(bool lowerCaseHex)
         {
-            Assert.IsNull(Select(MakeFile("5.3.0.0", "mcu5_b01.hex")));
+            Assert.IsNull(Select(MakeFile("5.3.0.0", "mcu5_b01.hex", lowerCaseHex)));
             // the key the dialog accepts for this device: derived from its serial number and the file's version, as the dialog does
             ISTreadmillGeneralConfig config = (ISTreadmillGeneralConfig)device.Services.First(s => s.ServiceType == TreadmillGeneralConfig.CodeGeneratorServiceType);
             char os = ' ', head = ' ', type = ' ';

@@ -258,7 +258,7 @@ namespace WelreDor.GuiElements
             {
                 char eingabestring = hex.ToUpper()[i];
                 if (eingabestring >= 'A' && eingabestring <= 'F')
-                    returnvalue += Convert.ToInt32((hex[i] - 'A' + 10) * power(16, hex.Length - i - 1));
+                    returnvalue += Convert.ToInt32((eingabestring - 'A' + 10) * power(16, hex.Length - i - 1));
                 else
                     returnvalue += Convert.ToInt32((hex[i] - '0') * power(16, hex.Length - i - 1));
             }

@@ -94,7 +94,7 @@ namespace WelreDor.GuiElements.HeartRateSelection
                     if (method == null)
                     {
                         method = delegate {
-                            if (this.MySender != null)
+                            if (!this.IsClosed && (this.MySender != null))
                             {
                                 // -1 means no battery level is known, and it is shown as "-".
                                 if (this.MySender.BatteryLevel == -1)
@@ -129,6 +129,10 @@ namespace WelreDor.GuiElements.HeartRateSelection
                     if (method == null)
                     {
                         method = delegate {
+                            if (this.IsClosed)
+                            {
+                                return;
+                            }
                             this.lvItem.SubItems[2].Text = e.NewHeartRate.Value.ToString();
                             this.CurrentHeartRate = e.NewHeartRate.Value;
                         };

@@ -427,7 +427,7 @@ namespace WelreDor.PropertyControl
             Option.EnumTableInfo TableInfo = (Option.EnumTableInfo)Enum.Parse(typeof(Option.EnumTableInfo), formatNode.Attributes["TableInfo"].Value);
             System.Globalization.NumberFormatInfo provider = new System.Globalization.CultureInfo("en-US").NumberFormat; 
             provider.NumberGroupSeparator = "";
-            float stepfromDeviceUnitToStandardUnit = float.Parse(formatNode.Attributes["StepFromDeviceUnitToStandardUnit"].Value, System.Globalization.NumberStyles.Number, provider);
+            float stepfromDeviceUnitToStandardUnit = float.Parse(formatNode.Attributes["StepFromDeviceUnitToStandardUnit"].Value, System.Globalization.NumberStyles.Number | System.Globalization.NumberStyles.AllowExponent, provider);
 
             // The constructor sets PreferedDimensionUnit from the dimension. That value is then
             // replaced by the one stored in the file.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 using GeneralSources.Observer.Complex;
 
 namespace WelreDor.PropertyControl
@@ -381,7 +382,7 @@ namespace WelreDor.PropertyControl
         if (stepString == null) // no step value is given
           Format = new Format(Int64.Parse(factorstring), Int64.Parse(divisorstring), dimensionString, tableInfo, minintegraldigits);
         else
-          Format = new Format(Int64.Parse(factorstring), Int64.Parse(divisorstring), dimensionString, tableInfo, float.Parse(stepString), minintegraldigits);
+          Format = new Format(Int64.Parse(factorstring), Int64.Parse(divisorstring), dimensionString, tableInfo, float.Parse(stepString, CultureInfo.InvariantCulture), minintegraldigits);
       }
 
       // dictionaries
@@ -402,6 +403,7 @@ namespace WelreDor.PropertyControl
             if (att.Name == "lang") language = att.Value;
             else if (att.Name == "index") index = att.Value;
           }
+          if (language == null) language = "";
           // handle corresponding dictionaries regarding to the language
           Dictionary<int, string> dict;
           // Entries are grouped by lang, then by index. A repeated index within one language

@@ -203,9 +203,12 @@ namespace Tests
         [Test]
         public void PauseStopsTheBelt()
         {
+            PauseButton old = new PauseButton();
             using (StandIn standIn = new StandIn())
             using (PauseButton pause = new PauseButton())
             {
+                // a new connection builds the new panel's button before it disposes the old one
+                old.Dispose();
                 IDeviceObject device = Mcu5(standIn.Start("mcu5"));
                 ISTreadmillDirectControl drive = Service<ISTreadmillDirectControl>(device, TreadmillDirectControl.CodeGeneratorServiceType);
                 try

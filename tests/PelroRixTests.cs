@@ -129,7 +129,10 @@ namespace Tests
             using (StandIn standIn = new StandIn())
             {
                 IDeviceObject device = Connect(board, standIn.Start(board));
+                // a new connection builds the new panel's button before it disposes the old one
+                QuickStopButton old = new QuickStopButton();
                 QuickStopButton button = new QuickStopButton { Size = new System.Drawing.Size(67, 98) };
+                old.Dispose();
                 using (Form form = new Form())
                 try
                 {

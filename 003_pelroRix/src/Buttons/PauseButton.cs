@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Printing;
@@ -22,10 +23,10 @@ namespace pelroRix.Buttons
 		private static int CountButtonsForWorkerThread = 0;
 		private static bool abortThread = false;
 		/// <summary>
-		/// An int array rather than an int so that it is a reference type and can serve as both the
-		/// lock and the Monitor wait/pulse object. Slot 0 counts queued presses not yet handled.
+		/// Serves as both the lock and the Monitor wait/pulse object. It holds, for each press not
+		/// yet handled, the button that was pressed.
 		/// </summary>
-		private static int[] CountActionsToWork = { 0 };
+		private static Queue<PauseButton> CountActionsToWork = new Queue<PauseButton>();
 		//7.7.2012: the worker thread has been introduced because in HMI-V1 MCU or Treadmill might not respond
 		//immediately and the HMI hangs because of this.
 		//Instead of directly calling methods in Treadmill (or MCU) this worker thread is doing
@@ -107,7 +108,7 @@ namespace pelroRix.Buttons
 			{
 				lock (CountActionsToWork)
 				{
-					CountActionsToWork[0]++;
+					CountActionsToWork.Enqueue(this);
 					Monitor.Pulse(CountActionsToWork); //wake up some waiting worker thread which - hopefully - is the one currently in "Wait"
 				}
 			}
@@ -129,17 +130,17 @@ namespace pelroRix.Buttons
 
 		#region WorkerThread
 		/// <summary>
-		/// This runs on the button instance that created the thread, so the services and
-		/// ActionCompleted listeners it uses are that button's, even when another PauseButton
-		/// queued the press.
+		/// This runs on the button instance that created the thread. Each press is handled with
+		/// the services and ActionCompleted listeners of the button that was pressed.
 		/// </summary>
 		private void WorkerThread()
 		{
 			while (!abortThread)
 			{
+				PauseButton button;
 				lock (CountActionsToWork)
 				{
-					if (CountActionsToWork[0] == 0)
+					if (CountActionsToWork.Count == 0)
 					{
 						//Wait() needs the lock. Wait releases the lock. 
 						while (!Monitor.Wait(CountActionsToWork, 1000))
@@ -150,35 +151,35 @@ namespace pelroRix.Buttons
 					}
 					// Each pass consumes exactly one queued press, so several quick presses give
 					// several pause actions.
-					CountActionsToWork[0]--;
-					//Wait gets the lock back at this point. Thus, can reduce counter.
+					button = CountActionsToWork.Dequeue();
+					//Wait gets the lock back at this point. Thus, can take the press.
 				}
 				try
 				{
-					if (Service_usercontrol != null && Service_usercontrol is XDOP.schemas_galdevia_org.service.TreadmillUserControl)
+					if (button.Service_usercontrol != null && button.Service_usercontrol is XDOP.schemas_galdevia_org.service.TreadmillUserControl)
 					{
 						byte Mode = 0;
-					    Mode = Service_usercontrol.Mode;
-						Service_userinterfaceService.Beep(10);
+					    Mode = button.Service_usercontrol.Mode;
+						button.Service_userinterfaceService.Beep(10);
 						if (Mode == 1 /*ManualMode*/)
 						{
 							// In mode 1 the beep still sounds but the speed is left unchanged.
 							continue;
 						}
-						Service_usercontrol.DecSpeed(7);
+						button.Service_usercontrol.DecSpeed(7);
 					}
-					else if (Service_directControlService != null)
+					else if (button.Service_directControlService != null)
 					{
 						//MCU-V2
 						Byte driveStatusFlags = 0;
 						float driveDistance = 0;
 						float driveSpeed = 0;
 						float driveInfoSpeed = 0;
-						Service_directControlService.GetDriveStatus(ref driveStatusFlags, ref driveDistance, ref driveSpeed, ref driveInfoSpeed);
+						button.Service_directControlService.GetDriveStatus(ref driveStatusFlags, ref driveDistance, ref driveSpeed, ref driveInfoSpeed);
 						// The drive is paused only if it reports a positive distance.
 						if (driveDistance > 0)
 						{
-							Service_directControlService.SetDriveSpeed(0, /*setPause=*/3, 0);
+							button.Service_directControlService.SetDriveSpeed(0, /*setPause=*/3, 0);
 						}
 					}
 				}
@@ -187,7 +188,7 @@ namespace pelroRix.Buttons
           // Copying to a local keeps a listener that unsubscribes after the null check from
           // causing a NullReferenceException. Listeners are called on the worker thread, not the
           // UI thread.
-          ActionCompletedEventHanler AC = ActionCompleted;
+          ActionCompletedEventHanler AC = button.ActionCompleted;
           if (AC != null)
           {
             AC(false, e);

@@ -183,12 +183,12 @@ namespace pelroRix.Buttons
                 return;
             }
 
-            // Each queued object stands for one quick stop request and carries no data. Pulse
-            // wakes the worker waiting on this same queue, so enqueue and pulse must stay inside
-            // the lock.
+            // Each queued button stands for one quick stop request, which the worker sends
+            // through that button's services. Pulse wakes the worker waiting on this same queue,
+            // so enqueue and pulse must stay inside the lock.
             lock (CountActionsToWork)
             {
-                CountActionsToWork.Enqueue(new object());
+                CountActionsToWork.Enqueue(this);
                 Monitor.Pulse(CountActionsToWork);
             }
         }
@@ -252,6 +252,7 @@ namespace pelroRix.Buttons
         {
             while (!abortThread)
             {
+                QuickStopButton button;
                 lock (CountActionsToWork)
                 {
                     while (CountActionsToWork.Count == 0)
@@ -263,34 +264,34 @@ namespace pelroRix.Buttons
                     }
                     // Removal happens under the lock, but the service call runs outside it, so new
                     // presses can be queued while a stop is in progress.
-                    CountActionsToWork.Dequeue();
+                    button = (QuickStopButton)CountActionsToWork.Dequeue();
                 }
                 try
                 {
-                    if (Service_usercontrol != null && Service_usercontrol is XDOP.schemas_galdevia_org.service.TreadmillUserControl)
+                    if (button.Service_usercontrol != null && button.Service_usercontrol is XDOP.schemas_galdevia_org.service.TreadmillUserControl)
                     {
-                        Service_usercontrol.QuickStop();
+                        button.Service_usercontrol.QuickStop();
                     }
-                    else if (Service_userinterfaceService != null && Service_userinterfaceService is UserInterface_Service_Simulation_MCU4_V2)
+                    else if (button.Service_userinterfaceService != null && button.Service_userinterfaceService is UserInterface_Service_Simulation_MCU4_V2)
                     {
                         // With the simulated user interface service, the stop is sent as a press
                         // and release of the 'S' key.
-                        Service_userinterfaceService.KeyDown('S');
-                        Service_userinterfaceService.KeyUp('S');
+                        button.Service_userinterfaceService.KeyDown('S');
+                        button.Service_userinterfaceService.KeyUp('S');
                         // This runs only when the protocol version is at least 203, the same
                         // threshold that enables the button.
-                        if (Service_directControlService is Directcontrol_Service_Simulation_V1_V2
-                                && (int.Parse(((Directcontrol_Service_Simulation_V1_V2)Service_directControlService).ProtocolVersion.Replace('V',' ')) >= 203))
+                        if (button.Service_directControlService is Directcontrol_Service_Simulation_V1_V2
+                                && (int.Parse(((Directcontrol_Service_Simulation_V1_V2)button.Service_directControlService).ProtocolVersion.Replace('V',' ')) >= 203))
                         {
-                            ((Directcontrol_Service_Simulation_V1_V2)Service_directControlService).SetAcceleration(0x28f);
+                            ((Directcontrol_Service_Simulation_V1_V2)button.Service_directControlService).SetAcceleration(0x28f);
                         }
                         
                     }
                     // The beep is sent whichever service path was taken, as long as a user
                     // interface service exists.
-                    if (Service_userinterfaceService != null)
+                    if (button.Service_userinterfaceService != null)
                     {
-                        Service_userinterfaceService.Beep(10);
+                        button.Service_userinterfaceService.Beep(10);
                     }
 
                 }
@@ -299,9 +300,9 @@ namespace pelroRix.Buttons
                     // Only failures are reported, and the handler runs on the worker thread, so
                     // subscribers must marshal any UI work themselves. A failed stop does not end
                     // the loop.
-                    if (ActionCompleted != null)
+                    if (button.ActionCompleted != null)
                     {
-                        ActionCompleted(false, ex);
+                        button.ActionCompleted(false, ex);
                     }
                 }
             }

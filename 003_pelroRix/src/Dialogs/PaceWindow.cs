@@ -31,6 +31,10 @@ namespace pelroRix.Dialogs
             {
                 components.Dispose();
             }
+            if (disposing && MyConfiguration != null)
+            {
+                MyConfiguration.WindowsOnTopChangedChanged -= MyConfiguration_WindowsOnTopChangedChanged;
+            }
             base.Dispose(disposing);
         }
 

@@ -202,6 +202,10 @@ namespace WelreDor.GuiElements.HeartRateSelection
                     if (method == null)
                     {
                         method = delegate {
+                            if (this.IsClosed)
+                            {
+                                return;
+                            }
                             this.MyRSSILabel.Visible = true;
                             sbyte rssi = this.MySender.RSSI;
                             if (this.MySender != null)

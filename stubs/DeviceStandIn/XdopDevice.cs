@@ -133,9 +133,14 @@ namespace DeviceStandIn
                 {
                     string[] service = Services.First(s => Id(s) == f[2]);
                     Subscribed.Add(service[0]);
-                    foreach (string key in State.Keys.Where(k => k.StartsWith(service[0] + "."))) Sent.Remove(key);
                     Send(new[] { "OK", f[1] }.Concat(State.Keys.Where(k => k.StartsWith(service[0] + ".")).Select(k => k.Substring(service[0].Length + 1)))
                         .Concat(service[2].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)).ToArray());
+                    // the service's values follow at once, before the answer to any later request
+                    foreach (string key in State.Keys.Where(k => k.StartsWith(service[0] + ".")).ToList())
+                    {
+                        Send("EVENT", Id(service), key.Substring(service[0].Length + 1), State[key]);
+                        Sent[key] = State[key];
+                    }
                 }
                 else if (f[2] == "device")
                     Send("OK", f[1], Attributes[f[3]]);

@@ -1,4 +1,4 @@
-// Tests of job 15: heart rate from a BLE sensor through the BLED112 dongle (BLED112_API against the bled112 stand-in,
+// Tests of heart rate from a BLE sensor through the BLED112 dongle (BLED112_API against the bled112 stand-in,
 // found the way the program finds it), passed on to an MCU5 treadmill.
 using System;
 using System.Collections.Generic;

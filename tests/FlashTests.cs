@@ -1,4 +1,4 @@
-// Tests of job 12: Device > Firmware update (FlashUpdateDialog, its core and ProgramForm) against the mcu5 stand-in,
+// Tests of Device > Firmware update (FlashUpdateDialog, its core and ProgramForm) against the mcu5 stand-in,
 // with a made-up firmware file.
 using System;
 using System.IO;

@@ -21,8 +21,8 @@ namespace Tests
             Directory.CreateDirectory(Path.Combine(root, "app", "Settings"));
             Directory.CreateDirectory(Path.Combine(root, "app", "html"));
             Directory.CreateDirectory(Path.Combine(root, "src", "html"));
-            File.Copy(Path.Combine(repo, "006_WelreDor", "Settings", "ControlConfiguration.xml"), Path.Combine(root, "app", "Settings", "ControlConfiguration.xml"));
-            File.Copy(Path.Combine(repo, "006_WelreDor", "html", "UserDimensions.xml"), Path.Combine(root, "app", "html", "UserDimensions.xml"));
+            File.Copy(Path.Combine(repo, "WelreDor", "Settings", "ControlConfiguration.xml"), Path.Combine(root, "app", "Settings", "ControlConfiguration.xml"));
+            File.Copy(Path.Combine(repo, "WelreDor", "html", "UserDimensions.xml"), Path.Combine(root, "app", "html", "UserDimensions.xml"));
             File.WriteAllText(Path.Combine(root, "src", "html", "Help_en.htm"), "help");
             File.Copy(Path.Combine(TestContext.CurrentContext.TestDirectory, "InstallAdditionalFiles.exe"), Path.Combine(root, "src", "InstallAdditionalFiles.exe"));
         }

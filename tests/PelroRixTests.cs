@@ -1,4 +1,4 @@
-// Tests of the keypad panel's parts (003 pelroRix) against the V1/V2 board stand-in.
+// Tests of the keypad panel's parts (pelroRix) against the V1/V2 board stand-in.
 using System;
 using System.ComponentModel;
 using System.Threading;

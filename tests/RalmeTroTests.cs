@@ -1,4 +1,4 @@
-// Tests of 004 RalmeTro: the V1/V2 board adapters against the board stand-ins, connected as the program does.
+// Tests of RalmeTro: the V1/V2 board adapters against the board stand-ins, connected as the program does.
 using System;
 using System.Linq;
 using NUnit.Framework;

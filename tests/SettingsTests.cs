@@ -1,4 +1,4 @@
-// Tests of Options > General settings and Language, the touch-mode key code and the disturbed-connection dialog (006).
+// Tests of Options > General settings and Language, the touch-mode key code and the disturbed-connection dialog.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

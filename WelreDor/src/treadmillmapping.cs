@@ -120,7 +120,6 @@ namespace WelreDor
                     if (lang == null) { lang = ""; }
                     dModelURL.Add(lang, node.InnerText);
                 }
-                string ch = mapnode.SelectSingleNode("modelURL") != null ? mapnode.SelectSingleNode("modelURL").InnerText : null;
                 MyMappings.Add(key, new Mapping(key, dModelname, dModelnumber, dModelDescription, dModelURL));
             }
             return true;

@@ -722,11 +722,11 @@ namespace WelreDor.GuiElements
                             {
                                 // Splits seconds into h/m/s. For example, 3725 becomes 1, 2, 5.
                                 // BeginInvoke does not block while LockObjectForm is held.
-                                this.countDownDialog.BeginInvoke(new DisplayCountDown.SetTimeWithHourDelegate(this.countDownDialog.setTime), (int)(remaining / 3600), (int)(remaining / 60 % 60), (int)(remaining % 60));
+                                this.countDownDialog.BeginInvoke(new DisplayCountDown.SetTimeWithHourDelegate(this.countDownDialog.setTime), remaining / 3600, remaining / 60 % 60, remaining % 60);
                             }
                             else
                             {
-                                this.countDownDialog.setTime((int)(remaining / 3600), (int)(remaining / 60 % 60), (int)(remaining % 60));
+                                this.countDownDialog.setTime(remaining / 3600, remaining / 60 % 60, remaining % 60);
                             }
                         }
                         else

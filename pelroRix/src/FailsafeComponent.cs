@@ -31,7 +31,7 @@ namespace pelroRix
                     StopFailsafe();
                     abortThread = true;
 
-                    lock (lockobjectB)
+                    lock (lockStop)
                     {
                         if ((MyWorkerThread != null) && MyWorkerThread.IsAlive)
                         {
@@ -61,9 +61,9 @@ namespace pelroRix
 
         private bool firstSetting = true;
 
-        private object lockobjectA = new object();
-        private object lockobjectB = new object();
-        private object lockobjectC = new object();
+        private object lockStartStop = new object();
+        private object lockStop = new object();
+        private object lockStart = new object();
         private log4net.ILog log;
 
         private System.Resources.ResourceManager m_ResourceManager;
@@ -171,22 +171,22 @@ namespace pelroRix
         public void StopFailsafe()
         {
 
-            // lockobjectA serialises StartFailsafe and StopFailsafe.
-            lock (lockobjectA)
+            // lockStartStop serialises StartFailsafe and StopFailsafe.
+            lock (lockStartStop)
             {
                 if (MyWorkerThread == null || !MyWorkerThread.IsAlive ) return;
                 
                 if (!FailsafeRunning) return;
 
                 
-                lock (lockobjectB)
+                lock (lockStop)
                 {
                     if (!FailsafeRunning) return;
                     stopFailsafeRequested = true;
                    
                     // Waits until the worker has sent timeout 0 and pulsed. It polls every 500 ms
                     // and gives up if the worker has stopped or is no longer running.
-                    while (!System.Threading.Monitor.Wait(lockobjectB, 500))
+                    while (!System.Threading.Monitor.Wait(lockStop, 500))
                     {
                         if (!FailsafeRunning) return;
                         if (MyWorkerThread == null || !MyWorkerThread.IsAlive) return;
@@ -200,7 +200,7 @@ namespace pelroRix
         /// </summary>
         public void StartFailsafe()
         {
-            lock (lockobjectA)
+            lock (lockStartStop)
             {
                 if (MyWorkerThread == null || !MyWorkerThread.IsAlive)
                 {
@@ -215,10 +215,10 @@ namespace pelroRix
                 }
                 if (FailsafeRunning) return;
             
-                lock (lockobjectC)
+                lock (lockStart)
                 {
-                    // Wakes the worker, which is parked waiting on lockobjectC after a stop.
-                    Monitor.Pulse(lockobjectC);
+                    // Wakes the worker, which is parked waiting on lockStart after a stop.
+                    Monitor.Pulse(lockStart);
                 }
             }
         }
@@ -354,7 +354,7 @@ namespace pelroRix
             FailsafeRunning = true;
             while (!abortThread)
             {
-                lock (lockobjectB)
+                lock (lockStop)
                 {
                     if (stopFailsafeRequested)
                     {
@@ -377,20 +377,20 @@ namespace pelroRix
                         MyoldFailsafeValue = Val;
                         firstSetting = true;
                         lbFirstWorkerThread = true;
-                        // Releases StopFailsafe, which is waiting on lockobjectB.
-                        Monitor.Pulse(lockobjectB);
+                        // Releases StopFailsafe, which is waiting on lockStop.
+                        Monitor.Pulse(lockStop);
                     }
                 }
 
                 // wait for start
                 if (lbFirstWorkerThread)
                 {
-                    lock (lockobjectC)
+                    lock (lockStart)
                     {
                         stopFailsafeRequested = false;
                         // Parks the worker until StartFailsafe pulses. It checks abortThread once
                         // a second so Dispose can end the thread.
-                        while (!System.Threading.Monitor.Wait(lockobjectC, 1000))
+                        while (!System.Threading.Monitor.Wait(lockStart, 1000))
                         {
                             if (abortThread)
                             {

@@ -133,10 +133,11 @@ namespace DeviceStandIn
                 {
                     string[] service = Services.First(s => Id(s) == f[2]);
                     Subscribed.Add(service[0]);
-                    Send(new[] { "OK", f[1] }.Concat(State.Keys.Where(k => k.StartsWith(service[0] + ".")).Select(k => k.Substring(service[0].Length + 1)))
+                    List<string> keys = State.Keys.Where(k => k.StartsWith(service[0] + ".")).ToList();
+                    Send(new[] { "OK", f[1] }.Concat(keys.Select(k => k.Substring(service[0].Length + 1)))
                         .Concat(service[2].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)).ToArray());
                     // the service's values follow at once, before the answer to any later request
-                    foreach (string key in State.Keys.Where(k => k.StartsWith(service[0] + ".")).ToList())
+                    foreach (string key in keys)
                     {
                         Send("EVENT", Id(service), key.Substring(service[0].Length + 1), State[key]);
                         Sent[key] = State[key];

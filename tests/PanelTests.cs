@@ -200,6 +200,49 @@ namespace Tests
             }
         }
 
+        [TestCase(false)]
+        [TestCase(true)]
+        public void PauseFreezesTheStepAndContinueResumesIt(bool cooper)
+        {
+            PrgButtons old = new PrgButtons();
+            using (StandIn standIn = new StandIn())
+            {
+                PrgButtons buttons = new PrgButtons();
+                // a new connection builds the new panel's buttons before it disposes the old ones
+                old.Dispose();
+                IDeviceObject device = Mcu5(standIn.Start("mcu5"));
+                ISTreadmillUserControl control = Service<ISTreadmillUserControl>(device, TreadmillUserControl.CodeGeneratorServiceType);
+                Button pause = (Button)buttons.Controls.Find("btPause", true)[0];
+                Func<ushort> stepEnd = () =>
+                {
+                    byte b = 0; float f = 0; ushort start = 0, end = 0;
+                    control.GetProfileStatus(ref b, ref b, ref f, ref f, ref b, ref start, ref end);
+                    return end;
+                };
+                try
+                {
+                    buttons.setDevice(device);
+                    if (cooper) control.StartTestCooper(); else control.StartProfile(1, 100, 100, 100);
+                    Assert.IsTrue(Until(() => pause.Enabled));
+                    ushort before = stepEnd();
+                    // pressed twice before the first press is handled
+                    pause.PerformClick();
+                    pause.PerformClick();
+                    Assert.IsTrue(Until(() => (bool)Field(buttons, "MyPaused") && stepEnd() == 65535));
+                    pause.PerformClick();
+                    Assert.IsTrue(Until(() => !(bool)Field(buttons, "MyPaused")));
+                    // the step ends where it did, moved by the distance run while it was frozen
+                    Assert.That(stepEnd(), Is.InRange(before, before + 100));
+                }
+                finally
+                {
+                    device.DisposeDevice();
+                    // the last buttons disposed stop the shared worker
+                    Assert.IsTrue(System.Threading.Tasks.Task.Run(() => buttons.Dispose()).Wait(10000));
+                }
+            }
+        }
+
         [Test]
         public void PauseStopsTheBelt()
         {

@@ -33,7 +33,10 @@ namespace pelroRix.Buttons
         private static Thread MyWorkerThread = null;
         private static object LockObject = new object();
         private static int CountButtonsForWorkerThread = 0;
-        private static Queue<string> ActionsToWork = new Queue<string>();
+        /// <summary>
+        /// Each press not yet handled, with the control whose button was pressed.
+        /// </summary>
+        private static Queue<KeyValuePair<string, PrgButtons>> ActionsToWork = new Queue<KeyValuePair<string, PrgButtons>>();
         private ILog log;
 
         private ToolTip MyToolTip = new ToolTip();
@@ -44,6 +47,10 @@ namespace pelroRix.Buttons
         private ResourceManager m_ResourceManager;
         private ResourceManager m_ImageResourceManager;
         private DisplayCountDown MyCurrentProfilTimeRemainingDialog;
+        /// <summary>
+        /// Set under lockA while a started display thread has not made its dialog yet.
+        /// </summary>
+        private bool displayThreadStarted = false;
         private System.Windows.Forms.Timer MyTimerRemainingTimer = new System.Windows.Forms.Timer();
         private Configuration MyConfiguration;
         private ISTreadmillUserControl MyUserControlService = null;
@@ -64,7 +71,7 @@ namespace pelroRix.Buttons
         private object lockme = new object();
         private object lockSetImage = new object();
         private bool disposed = false;
-        private bool abortThread = false;
+        private static bool abortThread = false;
         private ushort timeRemainingProfilStepFreeze = 0;
 
         private System.ComponentModel.IContainer components = null;
@@ -138,6 +145,7 @@ namespace pelroRix.Buttons
                     CountButtonsForWorkerThread++;
                     if (MyWorkerThread == null)
                     {
+                        abortThread = false;
                         MyWorkerThread = new Thread(WorkerThread);
                         // The thread culture is set from the configured language, so texts looked
                         // up on the worker thread match the UI.
@@ -387,12 +395,14 @@ namespace pelroRix.Buttons
                     uint timeremain = profileStepStartHeight - newValue;
 
                     // The check and the start of the thread are done under lockA, so that
-                    // ModeChanged and this handler do not both create a dialog. The dialog itself
-                    // is created on its own thread with its own message loop.
+                    // ModeChanged and this handler do not both create a dialog, also while a
+                    // started thread has not made it yet. The dialog itself is created on its own
+                    // thread with its own message loop.
                     lock (lockA)
                     {
-                        if (MyCurrentProfilTimeRemainingDialog == null)
+                        if (MyCurrentProfilTimeRemainingDialog == null && !displayThreadStarted)
                         {
+                            displayThreadStarted = true;
                             Thread t = new Thread(MakeremainingProfilDisplay);
                             t.Name = "make remaining profil display";
                             t.CurrentUICulture = new CultureInfo(Configuration.getInstance().Language);
@@ -548,6 +558,7 @@ namespace pelroRix.Buttons
         {
             lock (lockA)
             {
+                displayThreadStarted = false;
                 if (MyCurrentProfilTimeRemainingDialog == null)
                 {
                     MyCurrentProfilTimeRemainingDialog = new DisplayCountDown();
@@ -621,8 +632,9 @@ namespace pelroRix.Buttons
                 Thread t = null;
                 lock (lockA)
                 {
-                    if (MyCurrentProfilTimeRemainingDialog == null)
+                    if (MyCurrentProfilTimeRemainingDialog == null && !displayThreadStarted)
                     {
+                        displayThreadStarted = true;
                         t = new Thread(MakeremainingProfilDisplay);
                         t.Name = "make remaining profil display";
                         t.CurrentUICulture = new CultureInfo(Configuration.getInstance().Language);
@@ -1096,7 +1108,7 @@ namespace pelroRix.Buttons
         {
             lock (ActionsToWork)
             {
-                ActionsToWork.Enqueue("last");
+                ActionsToWork.Enqueue(new KeyValuePair<string, PrgButtons>("last", this));
                 Monitor.Pulse(ActionsToWork);
             }
         }
@@ -1104,7 +1116,7 @@ namespace pelroRix.Buttons
         {
             lock (ActionsToWork)
             {
-                ActionsToWork.Enqueue("next");
+                ActionsToWork.Enqueue(new KeyValuePair<string, PrgButtons>("next", this));
                 Monitor.Pulse(ActionsToWork);
             }
         }
@@ -1161,17 +1173,18 @@ namespace pelroRix.Buttons
         }
 
         /// <summary>
-        /// The paused flag decides whether the click asks for freeze or for continue. It is read
-        /// under the queue lock, so the two stay matched.
+        /// The paused flag decides whether the click asks for freeze or for continue. The worker
+        /// sets it only once it has handled the press, so a second press before that asks for
+        /// freeze again.
         /// </summary>
         private void btFreeze_Click(object sender, EventArgs e)
         {
             lock (ActionsToWork)
             {
                 if (!paused)
-                    ActionsToWork.Enqueue("freeze");
+                    ActionsToWork.Enqueue(new KeyValuePair<string, PrgButtons>("freeze", this));
                 else
-                    ActionsToWork.Enqueue("continue");
+                    ActionsToWork.Enqueue(new KeyValuePair<string, PrgButtons>("continue", this));
                 Monitor.Pulse(ActionsToWork);
             }
         }
@@ -1370,14 +1383,16 @@ namespace pelroRix.Buttons
         /// <summary>
         /// Shared by all instances. It waits on ActionsToWork with a one-second timeout, so
         /// abortThread is polled about once a second even when no button is pressed. Each action
-        /// string is handled in turn; an exception from any branch is reported through
-        /// ActionCompleted with success false.
+        /// string is handled in turn with the services of the control whose button was pressed; an
+        /// exception from any branch is reported through that control's ActionCompleted with
+        /// success false.
         /// </summary>
         private void WorkerThread()
         {
             while (!abortThread)
             {
                 string action = null;
+                PrgButtons button;
 
                 lock (ActionsToWork)
                 {
@@ -1394,7 +1409,9 @@ namespace pelroRix.Buttons
                     // This runs only after a Pulse or a non-empty queue, so there is an item to
                     // dequeue. The service call happens outside the lock, so a click on the UI
                     // thread is never blocked by treadmill traffic.
-                    action = ActionsToWork.Dequeue();
+                    KeyValuePair<string, PrgButtons> pressed = ActionsToWork.Dequeue();
+                    action = pressed.Key;
+                    button = pressed.Value;
                 }
 
                 try
@@ -1404,12 +1421,12 @@ namespace pelroRix.Buttons
                         byte mode = 0;
                         bool doit = true;
 
-                        mode = MyUserControlService.Mode;
+                        mode = button.MyUserControlService.Mode;
                         if (mode == 3 || mode == 5)
                         {
-                            if (MyUserControlService != null)
+                            if (button.MyUserControlService != null)
                             {
-                                if (!(MyUserControlService is UserControl_Service_Simulation_V1_V2))
+                                if (!(button.MyUserControlService is UserControl_Service_Simulation_V1_V2))
                                 {
                                     byte phase = 0, testphase = 0;
                                     byte timeInSec = 0;
@@ -1418,7 +1435,7 @@ namespace pelroRix.Buttons
                                     {
                                         try
                                         {
-                                            MyUserControlService.GetTestStatus(ref testname, ref phase, ref testphase, ref timeInSec);
+                                            button.MyUserControlService.GetTestStatus(ref testname, ref phase, ref testphase, ref timeInSec);
                                             // In test phase 1, step back is dropped for every test
                                             // except Cooper. The continue statement goes back to
                                             // the wait loop without calling the service.
@@ -1437,10 +1454,10 @@ namespace pelroRix.Buttons
                                     // and the profile step back is used.
                                     if (testname.ToLower().Contains("cooper") && doit != false)
                                     {
-                                        MyUserControlService.TestCooperStepBack();
+                                        button.MyUserControlService.TestCooperStepBack();
                                     }
                                     else if (doit)
-                                        MyUserControlService.ProfileStepBack();
+                                        button.MyUserControlService.ProfileStepBack();
                                 }
                             }
                         }
@@ -1451,12 +1468,12 @@ namespace pelroRix.Buttons
                         try
                         {
                             byte mode = 0;
-                            mode = MyUserControlService.Mode;
+                            mode = button.MyUserControlService.Mode;
                             if (mode == 3 || mode == 5)
                             {
-                                if (MyUserControlService != null)
+                                if (button.MyUserControlService != null)
                                 {
-                                    if (!(MyUserControlService is UserControl_Service_Simulation_V1_V2))
+                                    if (!(button.MyUserControlService is UserControl_Service_Simulation_V1_V2))
                                     {
                                         bool isGradedTest = false;
                                         bool isCooperTest = false;
@@ -1468,9 +1485,10 @@ namespace pelroRix.Buttons
                                             {
                                                 if (mode == 5)
                                                 {
-                                                    MyUserControlService.GetTestStatus(ref testname, ref phase, ref testphase, ref timeInSec);
+                                                    button.MyUserControlService.GetTestStatus(ref testname, ref phase, ref testphase, ref timeInSec);
                                                     isGradedTest = testname.ToLower().Contains("graded test");
-                                                    isCooperTest = testname.ToLower().Contains("cooper");
+                                                    // Only phase 1 of a Cooper test is not frozen by the pause (see freeze).
+                                                    isCooperTest = testname.ToLower().Contains("cooper") && testphase == 1;
                                                 }
                                             }
                                             catch (Exception) { }
@@ -1485,16 +1503,16 @@ namespace pelroRix.Buttons
                                             ushort profileStepHeight = 0;
                                             ushort profileStepStartHeight = 0;
 
-                                            MyUserControlService.GetProfileStatus(ref profileStepNumber, ref profileStepInInterval, ref currentAverageSpeed, ref profileStepInterval, ref profileStepMode, ref profileStepHeight, ref profileStepStartHeight);
+                                            button.MyUserControlService.GetProfileStatus(ref profileStepNumber, ref profileStepInInterval, ref currentAverageSpeed, ref profileStepInterval, ref profileStepMode, ref profileStepHeight, ref profileStepStartHeight);
                                             // 65535 is the marker set by the time handler when the
                                             // treadmill reported a paused step that this control
                                             // did not freeze itself. In that case there is no
                                             // stored remainder, so the step resumes from zero
                                             // extra.
-                                            if (timeRemainingProfilStepFreeze == 65535)
-                                                timeRemainingProfilStepFreeze = 0;
+                                            if (button.timeRemainingProfilStepFreeze == 65535)
+                                                button.timeRemainingProfilStepFreeze = 0;
 
-                                            if (MyMeasuresService != null)
+                                            if (button.MyMeasuresService != null)
                                             {
                                                 // The step is resumed by setting its interval to the
                                                 // current measure plus the remainder saved at freeze
@@ -1503,39 +1521,43 @@ namespace pelroRix.Buttons
                                                 // 490. profileStepMode 1 means time; any other value
                                                 // means distance.
                                                 if (profileStepMode == 1)
-                                                    MyUserControlService.SetProfileStepInterval((ushort)(timeRemainingProfilStepFreeze + (ushort)MyMeasuresService.Time));
+                                                    button.MyUserControlService.SetProfileStepInterval((ushort)(button.timeRemainingProfilStepFreeze + (ushort)button.MyMeasuresService.Time));
                                                 else
-                                                    MyUserControlService.SetProfileStepInterval((ushort)(timeRemainingProfilStepFreeze + (ushort)MyMeasuresService.Distance));
+                                                    button.MyUserControlService.SetProfileStepInterval((ushort)(button.timeRemainingProfilStepFreeze + (ushort)button.MyMeasuresService.Distance));
                                             }
 
-                                            paused = false;
+                                            button.paused = false;
                                         }
                                     }
                                 }
                             }
                             else
-                                paused = false;
+                                button.paused = false;
                         }
                         catch (Exception)
                         {
-                            paused = false;
+                            button.paused = false;
                         }
                     }
 
                     if (action.Equals("freeze"))
                     {
+                        // A second press queued before the first freeze was handled finds the step
+                        // frozen already; the remainder saved by the first one is kept.
+                        if (button.paused)
+                            continue;
                         try
                         {
                             bool isGradedTest = false;
                             byte mode = 0;
-                            mode = MyUserControlService.Mode;
+                            mode = button.MyUserControlService.Mode;
                             byte phase = 0, testphase = 0;
                             byte timeInSec = 0;
                             string testname = "";
                             try
                             {
                                 if (mode == 5)
-                                    MyUserControlService.GetTestStatus(ref testname, ref phase, ref testphase, ref timeInSec);
+                                    button.MyUserControlService.GetTestStatus(ref testname, ref phase, ref testphase, ref timeInSec);
                             }
                             catch (Exception) { }
 
@@ -1548,15 +1570,15 @@ namespace pelroRix.Buttons
                                     // state is reset and nothing is sent.
                                     if (!testname.ToLower().StartsWith("graded test"))
                                     {
-                                        paused = false;
+                                        button.paused = false;
                                         continue;
                                     }
                                     else
                                         isGradedTest = true;
                                 }
-                                if (MyUserControlService != null)
+                                if (button.MyUserControlService != null)
                                 {
-                                    if (!(MyUserControlService is UserControl_Service_Simulation_V1_V2))
+                                    if (!(button.MyUserControlService is UserControl_Service_Simulation_V1_V2))
                                     {
                                         if (mode == 3)
                                         {
@@ -1568,27 +1590,27 @@ namespace pelroRix.Buttons
                                             ushort profileStepHeight = 0;
                                             ushort profileStepStartHeight = 0;
 
-                                            MyUserControlService.GetProfileStatus(ref profileStepNumber, ref profileStepInInterval, ref currentAverageSpeed, ref profileStepInterval, ref profileStepMode, ref profileStepHeight, ref profileStepStartHeight);
+                                            button.MyUserControlService.GetProfileStatus(ref profileStepNumber, ref profileStepInInterval, ref currentAverageSpeed, ref profileStepInterval, ref profileStepMode, ref profileStepHeight, ref profileStepStartHeight);
                                             // The remainder of the step is saved as the step's end
                                             // value minus the current time or distance. Example:
                                             // the end value is 600 and the time is 510, so 90 is
                                             // saved. The ushort subtraction wraps if the measure
                                             // is past the end value.
-                                            timeRemainingProfilStepFreeze = profileStepStartHeight;
+                                            button.timeRemainingProfilStepFreeze = profileStepStartHeight;
 
-                                            if (MyMeasuresService != null)
+                                            if (button.MyMeasuresService != null)
                                             {
                                                 if (profileStepMode == 1)
-                                                    timeRemainingProfilStepFreeze -= (ushort)MyMeasuresService.Time;
+                                                    button.timeRemainingProfilStepFreeze -= (ushort)button.MyMeasuresService.Time;
                                                 else
-                                                    timeRemainingProfilStepFreeze -= (ushort)MyMeasuresService.Distance;
+                                                    button.timeRemainingProfilStepFreeze -= (ushort)button.MyMeasuresService.Distance;
                                             }
 
                                             // 65535 is used as the "frozen" interval. The time
                                             // handler reads a start height of 65535 as paused and
                                             // shows the paused text instead of a countdown.
-                                            MyUserControlService.SetProfileStepInterval(65535);
-                                            paused = true;
+                                            button.MyUserControlService.SetProfileStepInterval(65535);
+                                            button.paused = true;
                                         }
                                         else if (mode == 5)
                                         {
@@ -1598,11 +1620,11 @@ namespace pelroRix.Buttons
                                                 // A graded test uses its own freeze call. The pause
                                                 // state follows the value the service reports back,
                                                 // not the value requested.
-                                                MyUserControlService.FreezeStepperTestPause(ref freezed);
+                                                button.MyUserControlService.FreezeStepperTestPause(ref freezed);
                                                 // This call comes from the worker thread, so Invoke
                                                 // is needed to reach the button on the UI thread.
-                                                this.Invoke(new BoolDelegate(this.SetButtonEnabled), btPause, false);
-                                                paused = freezed;
+                                                button.Invoke(new BoolDelegate(button.SetButtonEnabled), button.btPause, false);
+                                                button.paused = freezed;
                                             }
                                             else
                                             {
@@ -1614,42 +1636,42 @@ namespace pelroRix.Buttons
                                                 ushort profileStepHeight = 0;
                                                 ushort profileStepStartHeight = 0;
 
-                                                MyUserControlService.GetProfileStatus(ref profileStepNumber, ref profileStepInInterval, ref currentAverageSpeed, ref profileStepInterval, ref profileStepMode, ref profileStepHeight, ref profileStepStartHeight);
-                                                timeRemainingProfilStepFreeze = profileStepStartHeight;
+                                                button.MyUserControlService.GetProfileStatus(ref profileStepNumber, ref profileStepInInterval, ref currentAverageSpeed, ref profileStepInterval, ref profileStepMode, ref profileStepHeight, ref profileStepStartHeight);
+                                                button.timeRemainingProfilStepFreeze = profileStepStartHeight;
 
-                                                if (MyMeasuresService != null)
+                                                if (button.MyMeasuresService != null)
                                                 {
                                                     if (profileStepMode == 1)
-                                                        timeRemainingProfilStepFreeze -= (ushort)MyMeasuresService.Time;
+                                                        button.timeRemainingProfilStepFreeze -= (ushort)button.MyMeasuresService.Time;
                                                     else
-                                                        timeRemainingProfilStepFreeze -= (ushort)MyMeasuresService.Distance;
+                                                        button.timeRemainingProfilStepFreeze -= (ushort)button.MyMeasuresService.Distance;
                                                 }
 
-                                                MyUserControlService.SetProfileStepInterval(65535);
-                                                paused = true;
+                                                button.MyUserControlService.SetProfileStepInterval(65535);
+                                                button.paused = true;
                                             }
                                         }
                                     }
                                 }
                             }
                             else
-                                paused = false;
+                                button.paused = false;
                         }
                         catch (Exception)
                         {
-                            paused = false;
+                            button.paused = false;
                         }
                     }
 
                     if (action.Equals("next"))
                     {
                         byte mode = 0;
-                        mode = MyUserControlService.Mode;
+                        mode = button.MyUserControlService.Mode;
                         if (mode == 3 || mode == 5)
                         {
-                            if (MyUserControlService != null)
+                            if (button.MyUserControlService != null)
                             {
-                                if (!(MyUserControlService is UserControl_Service_Simulation_V1_V2))
+                                if (!(button.MyUserControlService is UserControl_Service_Simulation_V1_V2))
                                 {
                                     byte phase = 0, testphase = 0;
                                     byte timeInSec = 0;
@@ -1659,7 +1681,7 @@ namespace pelroRix.Buttons
                                     {
                                         try
                                         {
-                                            MyUserControlService.GetTestStatus(ref testname, ref phase, ref testphase, ref timeInSec);
+                                            button.MyUserControlService.GetTestStatus(ref testname, ref phase, ref testphase, ref timeInSec);
                                         }
                                         catch (Exception)
                                         {
@@ -1672,16 +1694,16 @@ namespace pelroRix.Buttons
                                     // the profile step forward is used.
                                     if (testname.ToLower().Contains("graded test") && doit != false)
                                     {
-                                        MyUserControlService.StartNextStepperTestInterval();
-                                        paused = false;
+                                        button.MyUserControlService.StartNextStepperTestInterval();
+                                        button.paused = false;
                                     }
                                     else if (testname.ToLower().Contains("cooper") && doit != false)
                                     {
-                                        MyUserControlService.TestCooperStepForward();
-                                        paused = false;
+                                        button.MyUserControlService.TestCooperStepForward();
+                                        button.paused = false;
                                     }
                                     else if (doit)
-                                        MyUserControlService.ProfileStepForward();
+                                        button.MyUserControlService.ProfileStepForward();
                                 }
                             }
                         }
@@ -1689,9 +1711,9 @@ namespace pelroRix.Buttons
                 }
                 catch (Exception e)
                 {
-                    if (ActionCompleted != null)
+                    if (button.ActionCompleted != null)
                     {
-                        ActionCompleted(false, e);
+                        button.ActionCompleted(false, e);
                     }
                 }
             }

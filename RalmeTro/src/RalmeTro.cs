@@ -491,9 +491,9 @@ namespace RalmeTro
                             else
                             {
                                 this.MyConnectionStatus.Status = ConnectionStatus.ConnectionStatusFlag.Error;
-                                // Close waits for this same thread to mark itself in
-                                // ThreadsAborted, which it can only do after Close returns.
-                                Close();
+                                // Close waits for this thread to end, so it runs on a thread of
+                                // its own.
+                                new Thread(Close).Start();
                             }
                         }
                         else
@@ -524,8 +524,9 @@ namespace RalmeTro
                                 }
                             }
                             // An unexpected exception marks this thread in ThreadsAborted (when
-                            // aborting) before Close is called, then the thread ends.
-                            Close();
+                            // aborting) and starts Close on a thread of its own, as Close waits
+                            // for this thread to end; then the thread ends.
+                            new Thread(Close).Start();
                             return;
                         }
 

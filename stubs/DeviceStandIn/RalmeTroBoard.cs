@@ -28,6 +28,7 @@ namespace DeviceStandIn
         private char heldKey;
         private byte[] lastAnswer;
         private string corruptNext;
+        private string[] renameNext;
 
         public RalmeTroBoard(string portName, int version)
         {
@@ -41,7 +42,8 @@ namespace DeviceStandIn
         }
 
         /// <summary>Answers frames until the port goes away. A line "corrupt &lt;header&gt;" on standard
-        /// input spoils one data byte of the next answer to that header (its checksum no longer fits).</summary>
+        /// input spoils one data byte of the next answer to that header (its checksum no longer fits); a line
+        /// "rename &lt;header&gt; &lt;other&gt;" sends the next answer to that header under the other one.</summary>
         public void Run()
         {
             new Thread(ReadCommands) { IsBackground = true }.Start();
@@ -80,6 +82,8 @@ namespace DeviceStandIn
             {
                 if (line.StartsWith("corrupt "))
                     lock (values) corruptNext = line.Substring(8).Trim();
+                if (line.StartsWith("rename "))
+                    lock (values) renameNext = line.Substring(7).Trim().Split(' ');
                 Console.WriteLine("done " + line);
             }
         }
@@ -98,7 +102,14 @@ namespace DeviceStandIn
             byte[] answer;
             lock (values)
             {
-                answer = lastAnswer = Frame(header, Handle(header, text.Substring(4, n - 7)));
+                string data = Handle(header, text.Substring(4, n - 7));
+                if (renameNext != null && header == renameNext[0])
+                {
+                    answer = lastAnswer = Frame(renameNext[1], data);
+                    renameNext = null;
+                }
+                else
+                    answer = lastAnswer = Frame(header, data);
                 if (header == corruptNext)
                 {
                     corruptNext = null;

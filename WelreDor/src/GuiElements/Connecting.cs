@@ -62,6 +62,7 @@ namespace WelreDor.GuiElements
         }
 
         private static Connecting MyInstance = null;
+        private static Thread MyShowThread = null;
         private static object lockWait = new object();
         private EventHandler h;
 
@@ -101,6 +102,7 @@ namespace WelreDor.GuiElements
         public static void ShowForm(DKForm1 dk,Rectangle parentDimension,EventHandler ehCancel)
         {
             Thread ShowThread = new Thread(ShowMe);
+            MyShowThread = ShowThread;
             // The UI culture is copied so resource strings on the new thread use the caller's
             // language.
             ShowThread.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
@@ -219,9 +221,11 @@ namespace WelreDor.GuiElements
         }
 
         /// <summary>
-        /// This only acts once the handle exists. After "no device found" it waits out the rest of
-        /// 3 seconds while holding lockobject: if the message was shown 1200 ms ago, it sleeps 1800
-        /// ms. MyInstance is cleared either way, so the next ShowForm builds a new form.
+        /// The form is shown after ShowForm returns: this waits until it is (its handle exists) or
+        /// ShowMe's thread has ended, and then acts only if the handle exists. After "no device
+        /// found" it waits out the rest of 3 seconds while holding lockobject: if the message was
+        /// shown 1200 ms ago, it sleeps 1800 ms. MyInstance is cleared either way, so the next
+        /// ShowForm builds a new form.
         /// </summary>
         public static void CloseForm(bool showNothingFound)
         {
@@ -229,6 +233,8 @@ namespace WelreDor.GuiElements
             {
                 lock (lockobject)
                 {
+                    while (MyInstance != null && !handleCreated && MyShowThread.IsAlive)
+                        Thread.Sleep(50);
                     if (MyInstance != null && handleCreated)
                     {
                         if (NothingFoundTimeStamp != DateTime.MinValue && showNothingFound)

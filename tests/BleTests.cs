@@ -38,12 +38,16 @@ namespace Tests
             while (File.Exists("/dev/ttyACM" + n) || Directory.Exists("/dev/ttyACM" + n)) n++;
             node = "/dev/ttyACM" + n;
             instance = UsbDevice + @"\standin" + n;
+            ManualResetEvent open = new ManualResetEvent(false);
+            api.HeartRateAvailibilityChanged += delegate { open.Set(); };
+            // the first look meets an entry of the device without its port (one that is gone); the dongle comes later
+            Registry.LocalMachine.CreateSubKey(instance).Close();
+            api.Open();
+            Thread.Sleep(1000);
+            Registry.LocalMachine.DeleteSubKeyTree(instance, false);
             Process.Start(new ProcessStartInfo("ln", "-s " + port + " " + node) { UseShellExecute = false }).WaitForExit();
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(instance + @"\Device Parameters"))
                 key.SetValue("PortName", node);
-            ManualResetEvent open = new ManualResetEvent(false);
-            api.HeartRateAvailibilityChanged += delegate { open.Set(); };
-            api.Open();
             Until(() => api.IsHeartRateFunctionAvailable);
             Thread.Sleep(300);
             Unregister();

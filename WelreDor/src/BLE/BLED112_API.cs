@@ -335,8 +335,9 @@ namespace WelreDor.BLE
                     }
                 }
             }
-            catch (System.Management.ManagementException)
+            catch (Exception)
             {
+                // A key that is missing or may not be read: no port this time, looked for again later.
                 return null;
             }
             return null;

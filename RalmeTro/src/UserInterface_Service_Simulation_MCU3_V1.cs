@@ -478,8 +478,8 @@ namespace RalmeTro
         }
 
         /// <summary>
-        /// KeyDown and KeyUp send the same U00 message with the key character, so the unit cannot
-        /// tell a press from a release.
+        /// KeyDown and KeyUp send the same U00 message with the key character; callers pass KeyUp a
+        /// release code of its own (R for + and -, E for up and down, H for enter).
         /// </summary>
         public void KeyDown(char key)
         {

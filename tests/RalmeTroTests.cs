@@ -112,8 +112,11 @@ namespace Tests
             Connect("v2", r => new Treadmill_MCU4__Device_Simulation_V2(r));
             ISTreadmillDirectControl drive = Service<ISTreadmillDirectControl>(TreadmillDirectControl.CodeGeneratorServiceType);
             board.Command("rename S02 S01");
-            System.Threading.Tasks.Task read = System.Threading.Tasks.Task.Run(() => drive.FinalSpeed);
-            System.Threading.Tasks.Task set = System.Threading.Tasks.Task.Run(() => { read.ContinueWith(t => { }).Wait(); drive.SetDriveSpeed(5f, 0, 1f); });
+            System.Threading.Tasks.Task set = System.Threading.Tasks.Task.Run(() =>
+            {
+                try { float read = drive.FinalSpeed; } catch (Exception) { } // its answer comes under S01
+                drive.SetDriveSpeed(5f, 0, 1f);
+            });
             Assert.IsTrue(set.ContinueWith(t => { }).Wait(10000), "the call after the failed exchange does not return");
         }
 

@@ -102,14 +102,13 @@ namespace DeviceStandIn
             byte[] answer;
             lock (values)
             {
-                string data = Handle(header, text.Substring(4, n - 7));
+                string framed = header;
                 if (renameNext != null && header == renameNext[0])
                 {
-                    answer = lastAnswer = Frame(renameNext[1], data);
+                    framed = renameNext[1];
                     renameNext = null;
                 }
-                else
-                    answer = lastAnswer = Frame(header, data);
+                answer = lastAnswer = Frame(framed, Handle(header, text.Substring(4, n - 7)));
                 if (header == corruptNext)
                 {
                     corruptNext = null;
